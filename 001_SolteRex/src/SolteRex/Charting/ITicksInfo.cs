@@ -1,0 +1,9 @@
+namespace SolteRex.Charting
+{
+	public interface ITicksInfo<T>
+	{
+		T[] Ticks { get; }
+		double[] TickSizes { get; }
+		object Info { get; }
+	}
+}

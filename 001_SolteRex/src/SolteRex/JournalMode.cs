@@ -1,0 +1,7 @@
+using System.IO.Ports;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SolteRex
+{
+}

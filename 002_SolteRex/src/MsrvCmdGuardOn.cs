@@ -1,0 +1,28 @@
+namespace SolteRex
+{
+    /// <summary>
+    /// Arms one partition, addressed to device 0.
+    /// </summary>
+    public class MsrvCmdGuardOn : MsrvCommand
+    {
+        int _razdel;
+
+        public MsrvCmdGuardOn(int razdel)
+            : base(0, MsrvCommandCode.MSRV_GUARD_ON)
+        {
+            _razdel = razdel;
+        }
+
+        protected override byte[] OnFillSend()
+        {
+            byte[] data = new byte[1];
+            // The partition number is cut to one byte, so 256 is sent as 0.
+            Mem.PutByte8(data, 0, (byte)_razdel);
+            return data;
+        }
+
+        protected override void OnFillAnswer(byte[] data)
+        {
+        }
+    }
+}
