@@ -111,7 +111,7 @@ namespace SolteRex
 			IsWriteReadBaseExpanded = false;
 			PrefConfig = new WindowPreferences();
 			PrefOutputReact = new WindowPreferences();
-			TalraliaSensTimeLink = DranorixTimeLink.minute;
+			TalraliaSensTimeLink = DranorixTimeLink.Minute_1;
 		}
 	}
 
@@ -429,6 +429,7 @@ namespace SolteRex
 
 			Application.Current.Activated	+= OnActivated;
 			Application.Current.Exit		+= OnExit;
+			Application.Current.DispatcherUnhandledException += OnAppDispatcherUnhandledException;
 
 			TraceMod(DebugLevel.Notify, "App", "===============================================================================");
 			string str = string.Format("Запуск приложения {0} (v{1}) {2}", ExeName, Version, Version.DateTimeText);

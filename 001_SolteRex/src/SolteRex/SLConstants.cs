@@ -103,7 +103,13 @@ namespace SolteRex
         /// In and Out are fixed at 10 and 11, separate from the message levels.
         /// </summary>
         In          = 10,
-        Out         = 11
+        Out         = 11,
+        Info        = 12,
+        Success     = 13,
+        EXCEPT      = 14,
+        Off         = None,
+        Warning     = Warn,
+        Output      = Out
     }
 
     // ----------------------------------------------------------------------
