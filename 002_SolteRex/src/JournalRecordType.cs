@@ -87,6 +87,12 @@ namespace SolteRex
         /// Последний перечислитель (всегда должен оставаться последним при добавлении новых!)
         /// </summary>
         [EnumText("Последний перечислитель (всегда должен оставаться последним при добавлении новых!)")]
-        Length
+        Length,
+        [EnumText("Событие с отметкой GPS")] SysBit = EvtGps,
+        [EnumText("Событие")] Sys = Evt,
+        [EnumText("Телеметрические данные (float)")] Tm = TelemDataFloat,
+        [EnumText("Телеметрические данные (id + index и отметка gps)")] StTmC = Telem2DataGps,
+        [EnumText("Телеметрические данные (id + index)")] StTm = Telem2Data,
+        [EnumText("Лог (строка)")] Log = LogString,
     }
 }

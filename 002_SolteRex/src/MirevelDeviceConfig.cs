@@ -331,7 +331,7 @@ namespace SolteRex {
 		private void InitBlocks(MirevelDeviceTyp typDevice) {
 			_blocks.Clear();
 			// перечень и порядок следования блоков в файле
-			DeviceBlockBaseTyp[] typs = MirevelDeviceModelConst.GetBaseBlocks(typDevice);
+			List<DeviceBlockBaseTyp> typs = MirevelDeviceModelConst.GetBaseBlocks(typDevice);
 			foreach (DeviceBlockBaseTyp typ in typs) {
 				CreateBlock(typDevice, typ);
 			}
@@ -349,7 +349,7 @@ namespace SolteRex {
             // The block list depends on _typ, so Typ must already be deserialized before this
             // runs. Blocks in the file that are not in the list are kept, except for the
             // model-specific deletions below.
-            DeviceBlockBaseTyp[] bts = MirevelDeviceModelConst.GetBaseBlocks(_typ);
+            List<DeviceBlockBaseTyp> bts = MirevelDeviceModelConst.GetBaseBlocks(_typ);
 			foreach (DeviceBlockBaseTyp item in bts) {
                 // если блок не существует(после десериализации из файла), то создаем новый стандартный
 				if (GetBlock(item) == null) CreateBlock(_typ, item);

@@ -1,4 +1,3 @@
-using SLib;
 using Newtonsoft.Json;
 
 namespace SolteRex

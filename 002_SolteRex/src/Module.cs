@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using SLib;
 using System.Xml.Serialization;
 
 namespace SolteRex
@@ -97,6 +96,7 @@ namespace SolteRex
         DeviceConnectManagerUsb,
         DeviceConnectManagerTcp,
         DeviceConnectManagerPcn,
-        DeviceConnectManagerUsbVirtCom
+        DeviceConnectManagerUsbVirtCom,
+        DEVICE_MANAGER_PCN = 306,
     }
 }

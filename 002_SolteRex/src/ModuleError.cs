@@ -55,6 +55,7 @@ namespace SolteRex
         case ModuleErrorCode.AlreadyOpen: _message = "Уже открыт"; break;
         case ModuleErrorCode.PortNotPresent: _message = "Порт не существует"; break;
         case ModuleErrorCode.SendToClosed: _message = "Передача данных в закрытый порт"; break;
+        case ModuleErrorCode.SendError: _message = "Ошибка передачи данных"; break;
         case ModuleErrorCode.BufferIsNull: _message = "Буфер равен null"; break;
         case ModuleErrorCode.Timeout: _message = "Время выполнения операции истекло"; break;
         case ModuleErrorCode.Interrupted: _message = "Операция отменена"; break;

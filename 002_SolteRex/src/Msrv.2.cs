@@ -200,6 +200,7 @@ namespace SolteRex
         SlotAbsent = 0x28,
         DevReqRestart  = 0x29,
 	    Unknow = 0xFF,
+	    Exception = 42,
     }
 
     /// <summary>
@@ -447,6 +448,7 @@ namespace SolteRex
 		MSRV_CMD_READ_DNS2 = 1224,
 
 		MSRV_CMD_DIAG = 240,
+		Null = 4159,
 	}
 
     /// <summary>
@@ -680,6 +682,13 @@ namespace SolteRex
         Klava  = 9,
         Outlet = 10,
         Relay  = 11,
+        pir = 12,
+        smoke_kts = 13,
+        outer = 14,
+        smoke_iks = 15,
+        tamper = 16,
+        avar = 17,
+        flood = 18,
     }
 
     /// <summary>
@@ -693,6 +702,7 @@ namespace SolteRex
 
         [EnumText("RSR3")]
         RSR3 = 3,
+        NONE = 0,
     }
 
     /// <summary>
@@ -721,6 +731,13 @@ namespace SolteRex
         BootResSbinDone = 14,
         ProcRevWrong = 15,
         DevNoAnswer = 36,
+        FwDirectoryNotMatchFirmwareExists = 37,
+        FwAlreadyUptoDate = 38,
+        FwChange = 39,
+        BlockOk = 40,
+        UnknownVersion = 41,
+        WrongDevice = 42,
+        FwDirectoryContainsOldFirmware = 43,
     }
     
     /// <summary>
@@ -819,6 +836,48 @@ namespace SolteRex
 
         [EnumText("Отключен")]
         Unknow = 0xFF,
+        [EnumText("Охрана")] eGuard = 25,
+        [EnumText("Тестовая работа")] eTestWork = 26,
+        [EnumText("Пожар: внешняя неисправность")] fire_ext_fault = 27,
+        [EnumText("Сирена: охрана и прочее")] siren_guard_other = 28,
+        [EnumText("Реле: технологическое")] relay_tech = 29,
+        [EnumText("Определяется пользователем")] user_defined = 30,
+        [EnumText("Пожар: звуковой сигнал")] fire_sound_signal = 31,
+        [EnumText("Выход заблокирован")] OutputBlocked = 32,
+        [EnumText("Релейный выход")] relay_output = 33,
+        [EnumText("Выключен")] off = 34,
+        [EnumText("Управление")] Control = 35,
+        [EnumText("Постановка на охрану")] Arm = 36,
+        [EnumText("Выкл.")] Off = 37,
+        [EnumText("Пользовательская настройка")] UserTune = 39,
+        [EnumText("Замок")] Lock = 40,
+        [EnumText("Температура")] Temperature = 41,
+        [EnumText("Тревога")] Alarm = 42,
+        [EnumText("Внешнее: внимание")] ExWarning = 43,
+        [EnumText("Внешнее: управление")] ExControl = 44,
+        [EnumText("Внешнее: неисправность")] ExTrouble = 45,
+        [EnumText("Внешнее: замок")] ExLocker = 46,
+        [EnumText("Технологическая")] Tech = 47,
+        [EnumText("Внешнее: норма")] ExOk = 48,
+        [EnumText("Внешнее: местоположение")] ExLocation = 49,
+        [EnumText("Внешнее: тревога")] ExAlarm = 50,
+        TemperatureControl = 51,
+        [EnumText("Менеджер выходов: пользовательская реакция")] МенеджерВыходов_ПользовательскаяРеакция = 52,
+        [EnumText("Менеджер выходов: сирена")] МенеджерВыходов_Сирена = 53,
+        [EnumText("Менеджер выходов: гашение сирены")] МенеджерВыходов_ГашениеСирены = 54,
+        [EnumText("Менеджер выходов: командное управление реле")] МенеджерВыходов_КоммандноеУправлениеРеле = 55,
+        [EnumText("Менеджер выходов: выключен")] МенеджерВыходов_Выключен = 56,
+        [EnumText("АПС")] АПС = 57,
+        [EnumText("Охранная")] Охранная = 58,
+        [EnumText("Техническая")] Техническая = 59,
+        Термо_2_Времени_и_2_Порога = 60,
+        Термо_1_порог_и_цель = 61,
+        Guard = 62,
+        Analog = 63,
+        Light = 64,
+        Rele = 65,
+        [EnumText("Пожарная автоматика")] FireAuto = 66,
+        [EnumText("Термометр")] Thermometer = 67,
     }
 
     /// <summary>
@@ -963,6 +1022,7 @@ namespace SolteRex
 
         [EnumText("1 час")]
         Hour_1,
+        [EnumText("Нет")] DranorixSirenTime_None = 12,
     }
 
     /// <summary>
@@ -994,6 +1054,11 @@ namespace SolteRex
 
         [EnumText("Выполняется маршрутизация...")]
         InProgress = 0xFF,
+        OK = 7,
+        AlreadyRerouted = 8,
+        FALSE = 9,
+        DranorixRouteSet = 10,
+        DranorixRouteUnset = 11,
     }
 
     /// <summary>
@@ -1021,7 +1086,9 @@ namespace SolteRex
         Minute_5 = 300,
 
         [EnumText("10 минут")]
-        Minute_10 = 600
+        Minute_10 = 600,
+        [EnumText("Отключено")] DISABLE = 601,
+        [EnumText("Не контролируется")] Dranorix_Link_0 = 0,
     }
 
     /// <summary>
@@ -1087,6 +1154,7 @@ namespace SolteRex
 
         [EnumText("Фиксированный интервал")]
         Fixed     = 2,
+        Empty = 3,
     }
 
     public enum NotifyBalloonIcon

@@ -1,5 +1,3 @@
-using SLib;
-
 namespace SolteRex
 {
 	/// <summary>

@@ -708,7 +708,7 @@ namespace SolteRex
 								SLibX.TraceMod(DebugLevel.Error, "MJGS", "Ошибка ParseInPacket - неожиданный тип команды - " + answer._pData[(int) LinkBase.Command.CmdAux].ToString() + ", вместо " + cmdCheckSame.ToString() + " !");
 								continue;
 							}
-							else if(subPacket==(int) MsrvSubpacket.DateTime && answer._pData.Length > (int) LinkBase.CmdTime.Max)
+							else if(subPacket==(int) MsrvSubpacket.Sync && answer._pData.Length > (int) LinkBase.CmdTime.Max)
 							{
 								SLibX.TraceMod(DebugLevel.Error, "MJGS", "Ошибка ParseInPacket - неожиданная длина ответа MFTP - " + answer._pData.Length.ToString());
 								continue;
@@ -1007,9 +1007,9 @@ namespace SolteRex
 					}
 					else
 					{
-						if(answer._pData[(int) LinkBase.Answer.Result] !=  (byte) MsrvCommandResult.OK)
+						if(answer._pData[(int) LinkBase.Answer.Result] !=  (byte) MsrvCommandResult.Ok)
 						{
-							LastError		= new ModuleError(ModuleErrorCode.Exception, ((MsrvCommandResult) answer._pData[(int) LinkBase.Answer.Result]).GetText());
+							LastError		= new ModuleError(ModuleErrorCode.Exception, ((MsrvCommandResult) answer._pData[(int) LinkBase.Answer.Result]).ToText());
 							return null;
 						}
 						else

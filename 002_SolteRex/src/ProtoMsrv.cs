@@ -1208,7 +1208,7 @@ namespace SolteRex
 						{
 							if (rxPacket.Data[0] == cmdAdr && rxPacket.Data[1] == (byte)cmdNumber && rxPacket.Data[2] == cmdData[0])
 							{
-								if (rxPacket.Data[3] != (int)MsrvCommandResult.MSRV_CMD_NO_ERROR)
+								if (rxPacket.Data[3] != (int)MsrvCommandResult.Ok)
 								{
 									LastError = new ModuleError(ModuleErrorCode.Exception, MsrvCommand.GetText((MsrvCommandResult)rxPacket.Data[3]));
 									return null;
@@ -1256,7 +1256,7 @@ namespace SolteRex
 
 							if (rxPacket.Data[0] == cmdAdr && rxPacket.Data[1] == (byte)cmdNumber)
 							{
-								if (rxPacket.Data[2] != (int)MsrvCommandResult.MSRV_CMD_NO_ERROR)
+								if (rxPacket.Data[2] != (int)MsrvCommandResult.Ok)
 								{
 									LastError = new ModuleError(ModuleErrorCode.Exception, MsrvCommand.GetText((MsrvCommandResult)rxPacket.Data[2]));
 									return null;

@@ -1086,7 +1086,7 @@ namespace SolteRex
                             {
                                 // Byte 2 holds the device result; anything but OK becomes
                                 // LastError with its text.
-                                if (ans[2] != (byte)MsrvCommandResult.OK)
+                                if (ans[2] != (byte)MsrvCommandResult.Ok)
                                 {
                                     LastError = new ModuleError(ModuleErrorCode.Exception, MsrvCommand.GetText((MsrvCommandResult)ans[2]));
                                     return null;

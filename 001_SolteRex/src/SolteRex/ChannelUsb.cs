@@ -18,9 +18,6 @@ namespace SolteRex
         }
     }
     // ------------------------------------------------------------------------
-    public delegate void ChannelUsbReceivedEventHandler(Object sender, ChannelUsbEventArgs e);
-
-    // ------------------------------------------------------------------------
     public class ChannelUsb : LinkBase
     {
         /// <summary>

@@ -19,5 +19,6 @@ namespace SolteRex
 		/// </summary>
 		LiviDelete, //- Удалить выбранное устройство
 		LiviBind, //- Обновление настроек сенсоров без привязки охосы
+		SensorBind = 6,
 	}
 }

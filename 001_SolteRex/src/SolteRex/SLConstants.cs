@@ -218,7 +218,21 @@ namespace SolteRex
         PcnDrive = 7,
         
         [EnumText("Соединение через RS-485 адаптер")]
-        Rs485   = 8
+        Rs485   = 8,
+        [EnumText("Соединение через USB-кабель (ПЦН)")] UsbPcn = 9,
+        [EnumText("Соединение через COM-порт")] Com = 10,
+        [EnumText("Соединение через модем")] Modem = 11,
+        [EnumText("Соединение через ПК")] Pc1 = 12,
+        [EnumText("Соединение через виртуальный порт")] VPort = 13,
+        [EnumText("Соединение ASC")] ASC = 14,
+        [EnumText("Ручной ввод")] Manual = 15,
+        [EnumText("CAN-устройство")] CanDevice = 16,
+        [EnumText("Соединение через сервер")] SrvReal = 17,
+        [EnumText("Соединение через GSM-модем")] ModemGsm = 18,
+        [EnumText("Сервер")] Srv = 19,
+        [EnumText("Сеть")] Net = 20,
+        [EnumText("Соединение через сервер Wialon")] Wia = 21,
+        [EnumText("Соединение через сервер Сбер")] Sber = 22,
     }
 
     // ------------------------------------------------------------------------
@@ -315,7 +329,28 @@ namespace SolteRex
         /// </summary>
         Keys2,
         SibTelemEvents,
-        Playlist
+        Playlist,
+        ServiceOperationRs485 = 88,
+        ServiceOperationRele = 89,
+        Siren2Rule = 90,
+        Siren2ExEvent = 91,
+        Siren2Rule2 = 92,
+        Siren2ExEvent2 = 93,
+        Diag = 94,
+        AllowLog = 95,
+        RmKvsAutoRequest = 96,
+        WriteTaskTyp = 97,
+        ModuleExtConfig = 98,
+        Siren2ExDs18On2 = 99,
+        WlanJl = 100,
+        Outputs2 = 101,
+        Outputs2Remote = 102,
+        DvnZe = 103,
+        Partite3 = 104,
+        Relays2 = 105,
+        TelemEx = 106,
+        Users2 = 107,
+        Wifi = 108,
 
     }
 

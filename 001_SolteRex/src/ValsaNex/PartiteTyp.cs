@@ -9,6 +9,7 @@ namespace ValsaNex
 		Shl,
 		Output,
 		User,
-		Caption
+		Caption,
+		Partite = 5,
 	}
 }

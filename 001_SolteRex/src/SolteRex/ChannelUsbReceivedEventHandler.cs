@@ -1,0 +1,7 @@
+using System;
+
+namespace SolteRex
+{
+    // ------------------------------------------------------------------------
+    public delegate void ChannelUsbReceivedEventHandler(Object sender, ChannelUsbEventArgs e);
+}
