@@ -221,6 +221,14 @@ namespace SolteRex
                         return false;
                     }
                 }
+                else
+                {
+                    base.LastError = new ModuleError(ModuleErrorCode.Exception, "Канал не открыт, нет подключения к " + _ip + ":" + _port.ToString());
+                    trace_ERROR(LastError.Message);
+                    _socket.Close();
+                    _socket = null;
+                    return false;
+                }
             }
             catch (SocketException exc)
             {

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 namespace SolteRex
 {
-    public class DeviceBlockOutputs : DeviceBlockBase
+    public class DeviceBlockOutputs : CommonBlockOutputs
     {
         /// <summary>
         /// Size of the reserved area in the serialized block. It sits between the control byte and
@@ -34,7 +34,6 @@ namespace SolteRex
             set => _outputs = value;
         }
 
-        public bool IsNewTacticItemsSupported { get; set; } = false;
         public bool IsControlKzSupported { get; set; } = false;
         public bool IsOutSirenSupported { get; set; } = false;
         public bool IsTechReactionSupported { get; set; } = false;

@@ -2267,7 +2267,6 @@ namespace SolteRex
         eModuleNumberOfDevice = 13,
         ePult = 14,
         eScheduleEnabled = 15,
-        ATTR_24H = 16,
     }
 
     #endregion
@@ -2401,12 +2400,6 @@ namespace SolteRex
         /// </summary>
         [EnumText("Вход Неисправность")]
         DefectIn = 0x08,
-        stBlock = 9,
-        stFireAuto = 10,
-        stFireEmergent = 11,
-        stDvnDefectIn = 12,
-        stDvnFireIn = 13,
-        stDvnBirp = 14,
         Pir = 15,
         OFF = 16,
     }
@@ -2553,7 +2546,6 @@ namespace SolteRex
         [EnumText("Универсальный радиодатчик")] eRadioUNV = 24,
         [EnumText("Радиодатчик затопления")] eRadioWaterLeakage = 25,
         [EnumText("Технологический радиодатчик")] eRadioTechno = 26,
-        [EnumText("RFID")] eRfid = 27,
         [EnumText("Клавиатура")] eKlava = 28,
         [EnumText("Розетка ИПО")] eIpoOutlet = 29,
         [EnumText("Реле пульта")] ePultRelay = 30,

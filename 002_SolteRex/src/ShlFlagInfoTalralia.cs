@@ -23,5 +23,11 @@ namespace SolteRex {
             LiviTyp = lTyp;
             IsMinipigVisible = isMinipigVisible;
         }
+
+        public ShlFlagInfoTalralia(string strTypDetailed, bool isKtsAttrVisible)
+        {
+            StrTypDetailed = strTypDetailed;
+            IsKtsAttrVisible = isKtsAttrVisible;
+        }
     }
 }

@@ -2,16 +2,6 @@ using System.Windows;
 
 namespace SolteRex
 {
-	//Назначение тестирования
-	public enum BkgndIoMode
-	{
-		/// <summary>
-		/// MonitorTab is 0, the default value.
-		/// </summary>
-		MonitorTab,
-		PartiteTab
-	}
-
 	//TYPЫ ОПЕРАЦИЙ ДЛЯ НЕЗАВИСИМОЙ НИТИ ВВОДА ВВОДА ВЫВОДА
 	public enum DeviceBaseOperation : int
 	{

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using System.Windows;
-using MirevelStrings;
 
 namespace SolteRex
 {
@@ -17,27 +16,27 @@ namespace SolteRex
     {
       // A non-string value throws InvalidCastException.
       String s = (string)value;
-      if ((s == Attributes.ToText(MirevelShlTypDetailed.eGuard)) || (s == "Охранный вход") || (s == "Охранная"))
+      if ((s == Attributes.ToText(MirevelShlTypDetailed.Guard)) || (s == "Охранный вход") || (s == "Охранная"))
         return GuiImages.ShlGuard.Source;
       if (s == Attributes.ToText(MirevelShlTypDetailed.eTechno))
         return GuiImages.ShlTech.Source;
-      if (s == Attributes.ToText(MirevelShlTypDetailed.eBirp))
+      if (s == Attributes.ToText(MirevelShlTypDetailed.Birp))
         return GuiImages.ShlBirp.Source;
-      if (s == Attributes.ToText(MirevelShlTypDetailed.eRadioRouter))
+      if (s == Attributes.ToText(MirevelShlTypDetailed.RadioRouter))
         return GuiImages.ShlRadioRouter.Source;
-      if (s == Attributes.ToText(MirevelShlTypDetailed.eKTS))
+      if (s == Attributes.ToText(MirevelShlTypDetailed.Kts))
         return GuiImages.ShlKts.Source;
-      if (s == Attributes.ToText(MirevelShlTypDetailed.eRadioSiren))
+      if (s == Attributes.ToText(MirevelShlTypDetailed.RadioSiren))
         return GuiImages.ShlRadioSiren.Source;
-      if (s == Attributes.ToText(MirevelShlTypDetailed.eRfid))
+      if (s == Attributes.ToText(MirevelShlTypDetailed.RadioRfid))
         return GuiImages.ShlRfid.Source;
       if (s == Attributes.ToText(MirevelShlTypDetailed.eKlava))
         return GuiImages.ShlKlava.Source;
       if (s == Attributes.ToText(MirevelShlTypDetailed.eIpoOutlet))
         return GuiImages.ShlOutlet.Source;
-      if (s == Attributes.ToText(MirevelShlTypDetailed.eWaterLeakage))
+      if (s == Attributes.ToText(MirevelShlTypDetailed.WaterLeaks))
         return GuiImages.ShlWaterLeak.Source;
-      if (s == Attributes.ToText(MirevelShlTypDetailed.eGazLeakage))
+      if (s == Attributes.ToText(MirevelShlTypDetailed.GasLeaks))
         return GuiImages.ShlGasLeak.Source;
       if (s == Attributes.ToText(MirevelShlTypDetailed.ePultRelay))
         return GuiImages.ShlRelay.Source;
@@ -149,25 +148,25 @@ namespace SolteRex
           if ((shl.DeviceTyp != MirevelDeviceTyp.eGuard3_2) && (shl.DeviceTyp != MirevelDeviceTyp.eGuard3PlusUniversal) && (shl.DeviceTyp != MirevelDeviceTyp.eGuard3PlusObjectsMaxi)
                 && (shl.DeviceTyp != MirevelDeviceTyp.eGuard3Plus_ShlBr) && (shl.DeviceTyp != MirevelDeviceTyp.ePultRelay) && (shl.DeviceTyp!=MirevelDeviceTyp.eRadioRouter)
                 && (shl.DeviceTyp != MirevelDeviceTyp.eBirp)
-                && ((shl.ShlTyp==MirevelShlTyp.eGuard)||(shl.ShlTyp==MirevelShlTyp.eTech)) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eKTS)
-                && (shl.ShlTypDetailed!=MirevelShlTypDetailed.eWaterLeakage) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eGazLeakage))
+                && ((shl.ShlTyp==MirevelShlTyp.Guard)||(shl.ShlTyp==MirevelShlTyp.Tech)) && (shl.ShlTypDetailed != MirevelShlTypDetailed.Kts)
+                && (shl.ShlTypDetailed!=MirevelShlTypDetailed.WaterLeaks) && (shl.ShlTypDetailed != MirevelShlTypDetailed.GasLeaks))
             return Visibility.Visible;
         }
         else if (atrib == MirevelShlAttrib.eCmdType)
         {
-          if ((shl.DeviceTyp != MirevelDeviceTyp.ePultRelay) && (shl.ShlTyp == MirevelShlTyp.eGuard) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eKTS)
-                && (shl.ShlTypDetailed != MirevelShlTypDetailed.eWaterLeakage) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eGazLeakage))
+          if ((shl.DeviceTyp != MirevelDeviceTyp.ePultRelay) && (shl.ShlTyp == MirevelShlTyp.Guard) && (shl.ShlTypDetailed != MirevelShlTypDetailed.Kts)
+                && (shl.ShlTypDetailed != MirevelShlTypDetailed.WaterLeaks) && (shl.ShlTypDetailed != MirevelShlTypDetailed.GasLeaks))
             return Visibility.Visible;
         }
         else if (atrib == MirevelShlAttrib.eResistType)
         {
-          if (shl.ShlTyp == MirevelShlTyp.eGuard)
+          if (shl.ShlTyp == MirevelShlTyp.Guard)
           {
-            if ((shl.ShlTypDetailed != MirevelShlTypDetailed.eKTS) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eWaterLeakage)
-                && (shl.ShlTypDetailed != MirevelShlTypDetailed.eGazLeakage))
+            if ((shl.ShlTypDetailed != MirevelShlTypDetailed.Kts) && (shl.ShlTypDetailed != MirevelShlTypDetailed.WaterLeaks)
+                && (shl.ShlTypDetailed != MirevelShlTypDetailed.GasLeaks))
               return Visibility.Visible;
           }
-          else if (shl.ShlTyp == MirevelShlTyp.eFire)
+          else if (shl.ShlTyp == MirevelShlTyp.Fire)
           {
             // For fire loops on these three devices the result comes from the loop's own
             // PcnFireInvertAutoVisible, not a fixed value.
@@ -178,8 +177,8 @@ namespace SolteRex
         }
         else if (atrib== MirevelShlAttrib.eBitIsInCase)
         {
-          if ((shl.ShlTyp == MirevelShlTyp.eGuard) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eKTS) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eWaterLeakage)
-              && (shl.ShlTypDetailed != MirevelShlTypDetailed.eGazLeakage))
+          if ((shl.ShlTyp == MirevelShlTyp.Guard) && (shl.ShlTypDetailed != MirevelShlTypDetailed.Kts) && (shl.ShlTypDetailed != MirevelShlTypDetailed.WaterLeaks)
+              && (shl.ShlTypDetailed != MirevelShlTypDetailed.GasLeaks))
             return Visibility.Visible;
         }
         else if (atrib==MirevelShlAttrib.ePcnFireInvertAuto)
@@ -196,42 +195,42 @@ namespace SolteRex
                 return Visibility.Collapsed;
               }
             }
-            if (shl.ShlTyp == MirevelShlTyp.eGuard)
+            if (shl.ShlTyp == MirevelShlTyp.Guard)
               return Visibility.Visible;
-            if (shl.ShlTyp == MirevelShlTyp.eFire)
+            if (shl.ShlTyp == MirevelShlTyp.Fire)
             {
               if ((shl.DeviceTyp == MirevelDeviceTyp.eGuard3PlusUniversal) || (shl.DeviceTyp == MirevelDeviceTyp.eGuard3PlusObjectsMaxi)
                   || (shl.DeviceTyp == MirevelDeviceTyp.eGuard3Plus_ShlBr))
                 return shl.PcnFireInvertAutoVisible;
             }
-            else if (shl.ShlTyp == MirevelShlTyp.eTech)
+            else if (shl.ShlTyp == MirevelShlTyp.Tech)
             {
               if (shl.DeviceTyp==MirevelDeviceTyp.eGuard3Plus_ShlBr)
                 return Visibility.Visible;
             }
           }
-          else if (shl.ShlTyp==MirevelShlTyp.eTech)
+          else if (shl.ShlTyp==MirevelShlTyp.Tech)
             return Visibility.Visible;
         }
         else if (atrib==MirevelShlAttrib.eModuleNumberOfDevice)
         {
           if ((shl.DeviceTyp != MirevelDeviceTyp.eGuard3_2) && (shl.DeviceTyp != MirevelDeviceTyp.eGuard3PlusUniversal)
               && (shl.DeviceTyp != MirevelDeviceTyp.eGuard3PlusObjectsMaxi) && (shl.DeviceTyp!=MirevelDeviceTyp.ePultRelay)
-                && (shl.ShlTyp == MirevelShlTyp.eGuard) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eWaterLeakage) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eGazLeakage))
+                && (shl.ShlTyp == MirevelShlTyp.Guard) && (shl.ShlTypDetailed != MirevelShlTypDetailed.WaterLeaks) && (shl.ShlTypDetailed != MirevelShlTypDetailed.GasLeaks))
             return Visibility.Visible;
         }
         else if (atrib == MirevelShlAttrib.ePult)
         {
           if (((shl.DeviceTyp == MirevelDeviceTyp.eStel8b) || (shl.DeviceTyp == MirevelDeviceTyp.eStel8d) || (shl.DeviceTyp == MirevelDeviceTyp.eGuard3Plus)
-                  || (shl.DeviceTyp == MirevelDeviceTyp.eGuard3Plus_ShlBr)) && ((shl.ShlTyp == MirevelShlTyp.eGuard) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eKTS)
-                  && (shl.ShlTypDetailed != MirevelShlTypDetailed.eWaterLeakage) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eGazLeakage)))
+                  || (shl.DeviceTyp == MirevelDeviceTyp.eGuard3Plus_ShlBr)) && ((shl.ShlTyp == MirevelShlTyp.Guard) && (shl.ShlTypDetailed != MirevelShlTypDetailed.Kts)
+                  && (shl.ShlTypDetailed != MirevelShlTypDetailed.WaterLeaks) && (shl.ShlTypDetailed != MirevelShlTypDetailed.GasLeaks)))
             return Visibility.Visible;
         }
         else if (atrib==MirevelShlAttrib.eScheduleEnabled)
         {
-          if ((shl.ScheduleVisible == Visibility.Visible) && (shl.DeviceTyp != MirevelDeviceTyp.eRadioRouter) && (shl.ShlTyp == MirevelShlTyp.eGuard)
-              && (shl.ShlTypDetailed != MirevelShlTypDetailed.eKTS) && (shl.ShlTypDetailed != MirevelShlTypDetailed.eWaterLeakage)
-              && (shl.ShlTypDetailed != MirevelShlTypDetailed.eGazLeakage))
+          if ((shl.ScheduleVisible == Visibility.Visible) && (shl.DeviceTyp != MirevelDeviceTyp.eRadioRouter) && (shl.ShlTyp == MirevelShlTyp.Guard)
+              && (shl.ShlTypDetailed != MirevelShlTypDetailed.Kts) && (shl.ShlTypDetailed != MirevelShlTypDetailed.WaterLeaks)
+              && (shl.ShlTypDetailed != MirevelShlTypDetailed.GasLeaks))
             return Visibility.Visible;
         }
       }
@@ -262,7 +261,7 @@ namespace SolteRex
       if (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.eRadioUNV))
         return Visibility.Collapsed;
 
-      if (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.eRadioKlava))
+      if (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.RadioKlava))
         return Visibility.Collapsed;
 
       if (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.eRadioWaterLeakage))
@@ -271,7 +270,7 @@ namespace SolteRex
       String pars = parameter as String;
       if (pars == "0")
       {
-        if (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.eGuard))
+        if (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.Guard))
           return Visibility.Visible;
       }
       else if (pars == "1")
@@ -283,7 +282,7 @@ namespace SolteRex
       {
         // The KTS cases compare against a literal Russian string, so they depend on the detailed
         // type text being exactly that.
-        if ((shl.StrTypDetailed == "Тревожная кнопка") || (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.eGuard)))
+        if ((shl.StrTypDetailed == "Тревожная кнопка") || (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.Guard)))
           return Visibility.Visible;
       }
       else if (pars == "4")
@@ -304,7 +303,7 @@ namespace SolteRex
       }
       else if (pars == "7")
       {
-        if ((shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.eRfid)) && (shl.RadioProto == MirevelProto.eMirevelProtoTalraliaMin))
+        if ((shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.RadioRfid)) && (shl.RadioProto == MirevelProto.eMirevelProtoTalraliaMin))
           return Visibility.Visible;
       }
       else if (pars == "8")
@@ -322,7 +321,7 @@ namespace SolteRex
       }
       else if (pars == "10")
       {
-        if ((shl.DevTyp == MirevelDeviceTyp.eGuard3Plus_ShlBr) && (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.eGuard)))
+        if ((shl.DevTyp == MirevelDeviceTyp.eGuard3Plus_ShlBr) && (shl.StrTypDetailed == Attributes.ToText(MirevelShlTypDetailed.Guard)))
           return Visibility.Visible;
       }
       return Visibility.Collapsed;

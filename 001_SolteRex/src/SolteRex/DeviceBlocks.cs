@@ -831,11 +831,5 @@ namespace SolteRex
     {
         public string StrTypDetailed { get; set; }
         public bool IsKtsAttrVisible { get; set; }
-
-        public ShlFlagInfoTalralia(string strTypDetailed, bool isKtsAttrVisible)
-        {
-            StrTypDetailed = strTypDetailed;
-            IsKtsAttrVisible = isKtsAttrVisible;
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Timers;
 using System.Windows;
-using MirevelStrings;
 using System.Xml.Serialization;
 
 namespace SolteRex

@@ -726,7 +726,7 @@ namespace SolteRex
                     tskActive.TaskError = 0;                                            //очищаем статус ошибки устанвливая принудительно - досюда не дойдёт если ещё или уже идёт 
 
                     //обновление ПО для ФУЗЗ или СТИ
-                    if (tskActive.TaskTyp == TaskType.Firmware)
+                    if (tskActive.TaskTyp == TaskType.FirmwareUpd)
                     {
                         //обновление конфигурации по интерфейсу со СТИ или через USB для выбранного порта
                         if (_currentTasksModel.ConnectTyp == DeviceConnectTyp.ASC)
@@ -1183,4 +1183,17 @@ namespace SolteRex
             Online = online;
         }
     }
+
+    public enum MirevelOnline
+    {
+        /// <summary>
+        /// Offline is 0, so an unset value reads as Offline.
+        /// </summary>
+        Offline,
+        Exist,
+        Online,
+        Usb
+    }
+
+    public delegate void MirevelDeviceManagerPcnHandler(object sender, MirevelOnline online, object data, uint serial);
 }//namespace

@@ -6,8 +6,6 @@ using System.IO;
 
 namespace SolteRex
 {
-    using SLibCommon;
-
     public class MirevelDeviceManagerPcn : ModuleBase
     {
         #region Константы
@@ -302,7 +300,7 @@ namespace SolteRex
                 bool res;
                 byte[] buffer = null;
 
-                res = mscProt.MscIoCtrl_GetBytes((int)IO_CONTROL_CODES.CLIENT_LIB_IOCTRL_GET_DEVICE_IP_LIST, new byte[0], ref buffer, true);
+                res = mscProt.MscIoCtrl_GetBytes((int)IO_CONTROL_CODES.CLIENT_LIB_IOCTRL_GET_DEVICE_IP_LIST, new byte[0], out buffer, true);
                 if (res == false && _oneTimeLog)
                     trace_ERROR("Ошибка определения подключения ПЦН устройств (2): " + mscProt.LastError.Message);
                 // The ID list is packed as 32-bit little-endian values, so a length that is not a
@@ -321,7 +319,7 @@ namespace SolteRex
                 {
                     ByteList list = new ByteList(buffer);
                     for (int i = 0; i < buffer.Length / 4; i++)
-                        lst.Add(list.GetByte32(Endianess.LITTLE_ENDIAN));
+                        lst.Add(list.GetByte32(Endianess.Little));
                     if (_oneTimeLog)
                         trace_NOTIFY("От сервера принято " + lst.Count + " идентификаторов устройств, всего данных " + buffer.Length + " байт");
 
@@ -333,9 +331,9 @@ namespace SolteRex
                         MirevelOnline online = MirevelOnline.Exist;
 
                         ByteList inBufList = new ByteList();
-                        inBufList.AddByte32(deviceId, Endianess.LITTLE_ENDIAN);
+                        inBufList.AddByte32(deviceId, Endianess.Little);
                         string xmlDevice = null;
-                        res = mscProt.MscIoCtrl_GetString((int)IO_CONTROL_CODES.CLIENT_LIB_IOCTRL_GET_DEVICE_BY_ID, inBufList.ToBuffer(), ref xmlDevice);
+                        res = mscProt.MscIoCtrl_GetString((int)IO_CONTROL_CODES.CLIENT_LIB_IOCTRL_GET_DEVICE_BY_ID, inBufList.Buffer, out xmlDevice);
                         if (res == false)
                         {
                             if (_oneTimeLog)
@@ -398,10 +396,10 @@ namespace SolteRex
                         else
                             devTyp = 0;
 
-                        inBufList.Clear();
-                        inBufList.AddByte32(deviceId, Endianess.LITTLE_ENDIAN);
+                        inBufList = new ByteList();
+                        inBufList.AddByte32(deviceId, Endianess.Little);
                         string xmlObject = null;
-                        res = mscProt.MscIoCtrl_GetString((int)IO_CONTROL_CODES.CLIENT_LIB_IOCTRL_GET_OBJECT_BY_DEVICE, inBufList.ToBuffer(), ref xmlObject);
+                        res = mscProt.MscIoCtrl_GetString((int)IO_CONTROL_CODES.CLIENT_LIB_IOCTRL_GET_OBJECT_BY_DEVICE, inBufList.Buffer, out xmlObject);
                         if (res == false)
                         {
                             if (_oneTimeLog)
@@ -666,7 +664,7 @@ namespace SolteRex
 
             ProtoMjgs mjgs = _pcnConnect.Prot as ProtoMjgs;
             
-            MjgsPacket recvPacket = mjgs.MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_GIOUPS, null);
+            MjgsPacket recvPacket = mjgs.MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_GIOUPS, null, 0, 0);
             if (recvPacket == null)
                 return false;
 
@@ -715,7 +713,7 @@ namespace SolteRex
         {
             _listObjectData.Clear();
 
-            MjgsPacket recvPacket = (_pcnConnect.Prot as ProtoMjgs).MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_OBJECTS, null);
+            MjgsPacket recvPacket = (_pcnConnect.Prot as ProtoMjgs).MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_OBJECTS, null, 0, 0);
             if (recvPacket == null)
                 return false;
 
@@ -786,7 +784,7 @@ namespace SolteRex
             if (mjgs.PcnVersion >= 0x20002u && mjgs.IsBeforeVersionDecrease == false)
             {
                 // Новый протокол (Временная)
-                MjgsPacket recvPacket = mjgs.MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_OBJECTS_EX, null);
+                MjgsPacket recvPacket = mjgs.MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_OBJECTS_EX, null, 0, 0);
                 if (recvPacket == null)
                     return false;
 
@@ -821,7 +819,7 @@ namespace SolteRex
             else
             {
                 // Старый протокол (Временная)
-                MjgsPacket recvPacket = mjgs.MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_OBJECTS, null);
+                MjgsPacket recvPacket = mjgs.MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_OBJECTS, null, 0, 0);
                 if (recvPacket == null)
                     return false;
 
@@ -856,7 +854,7 @@ namespace SolteRex
         {
             _listDeviceData.Clear();
 
-            MjgsPacket recvPacket = (_pcnConnect.Prot as ProtoMjgs).MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_DEVICES, null);
+            MjgsPacket recvPacket = (_pcnConnect.Prot as ProtoMjgs).MjgsSendPacketGetAnswer((int)MS_DM_CODE.MJGS_COMMAND_DM_GET_DEVICES, null, 0, 0);
             if (recvPacket == null)
                 return false;
 

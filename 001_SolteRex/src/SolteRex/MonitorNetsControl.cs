@@ -146,7 +146,7 @@ namespace SolteRex
         {
             get
             {
-                return ValsaNex.GuiImages.Lvl020.Source;
+                return GuiImages.Lvl020.Source;
             }
         }
 
@@ -154,7 +154,7 @@ namespace SolteRex
         {
             get
             {
-                return ValsaNex.GuiImages.Lvl040.Source;
+                return GuiImages.Lvl040.Source;
             }
         }
 
@@ -162,7 +162,7 @@ namespace SolteRex
         {
             get
             {
-                return ValsaNex.GuiImages.Lvl060.Source;
+                return GuiImages.Lvl060.Source;
             }
         }
 
@@ -170,7 +170,7 @@ namespace SolteRex
         {
             get
             {
-                return ValsaNex.GuiImages.Lvl080.Source;
+                return GuiImages.Lvl080.Source;
             }
         }
 
@@ -178,7 +178,7 @@ namespace SolteRex
         {
             get
             {
-                return ValsaNex.GuiImages.Lvl100.Source;
+                return GuiImages.Lvl100.Source;
             }
         }
         

@@ -63,7 +63,7 @@ namespace SolteRex
         public MonitorProControl()
         {
             // Created in the constructor so BkgndIo and UpdateInfo exist before any model is set.
-            _bkgndIo = new MirevelBkgndIo(BkgndIoMode.MonitorTab);
+            _bkgndIo = new MirevelBkgndIo(BkgndIoMode.MonTab);
             this._timerRefreshTimeout = null;
             IsOnPkpLevel = false;
             InitializeComponent();

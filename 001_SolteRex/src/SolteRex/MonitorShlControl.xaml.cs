@@ -3,8 +3,6 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 
-using SolteRex.Devices.Mirevel;
-
 namespace SolteRex
 {
     #region MonitorShlControl.xaml.cs

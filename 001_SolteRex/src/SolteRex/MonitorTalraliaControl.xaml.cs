@@ -83,12 +83,12 @@ namespace SolteRex
                             int    sensorNumber  = model.GetRadioSensorDiagAbsolute(i).AdrLog - MirevelDeviceModelConst.GetShlsCount( model.Typ) - 1;
                             // On this protocol the index is also offset by ShleifsIndex before it
                             // is used to look up the configured sensor.
-                            if (model.Config.BlockDvn.Proto == MirevelProto.LIVI)
+                            if (model.Config.BlockDvn.Proto == MirevelProto.Livi)
                                 sensorNumber -= model.ShleifsIndex;
                             // Range check keeps an address that maps outside the configured
                             // sensors from indexing past the sensor table; such rows are always
                             // shown.
-                            if ( (model.Config.BlockDvn.Proto == MirevelProto.LIVI) && 
+                            if ( (model.Config.BlockDvn.Proto == MirevelProto.Livi) && 
                                     (sensorNumber >= 0) && 
                                     (sensorNumber < model.GetRadioSensorsAbsoluteCount()) )
                             {
@@ -109,7 +109,7 @@ namespace SolteRex
 
                     // The noise header row (row 0, zero height in XAML) is shown only for this
                     // protocol; every other protocol collapses it and unbinds the text.
-                    if (model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.LIVI)
+                    if (model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.Livi)
                     {
                         PART_gridMainPanel.RowDefinitions[0].Height = new GridLength(30);
                         // триггер обновления привязки уровня шумов к контролу

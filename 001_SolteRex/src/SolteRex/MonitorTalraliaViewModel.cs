@@ -3,10 +3,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 
-using SolteRex.Enums;
-using SolteRex.Devices.Mirevel;
-using SolteRex.Devices.Diagnostics;
-
 namespace SolteRex
 {
     #region MonitorTalraliaViewModel
@@ -165,7 +161,7 @@ namespace SolteRex
                         // sensor index, and that sensor's address is shown after RTR.
                         if (dev.hRestore != 0xffff)
                         {
-                            var rtrAdr = _model.GetRadioSensorDiagAbsolute((int)dev.hRestore).AdrLog;
+                            int rtrAdr = _model.GetRadioSensorDiagAbsolute((int)dev.hRestore).AdrLog;
                             rtrAdr = _model.ShlOriginalToFlexible(rtrAdr);
                             res += " (RTR " + rtrAdr.ToString() + ")";
                         }

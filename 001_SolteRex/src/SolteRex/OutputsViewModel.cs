@@ -192,7 +192,7 @@ namespace SolteRex
                         else if (value == "Режим охраны") tactic = OutputTactic.Arm;
                         else if (value == OutputTactic.Control.ToText()) tactic = OutputTactic.Control;
                         else if (value == OutputTactic.Temperature.ToText()) tactic = OutputTactic.Temperature;
-                        else if (value == OutputTactic.Thermostat.ToText()) tactic = OutputTactic.Thermostat;
+                        else if (value == OutputTactic.Termostat.ToText()) tactic = OutputTactic.Termostat;
                         else if (value == "Технологическая")
                         {
                             // Choosing Tech presets only the technological reaction and clears
@@ -250,7 +250,7 @@ namespace SolteRex
                         else if (value == OutputTactic.Control.ToText()) tactic = OutputTactic.Control;
                         else if (value == OutputTactic.ExWarning.ToText()) tactic = OutputTactic.ExWarning;
                         else if (value == OutputTactic.Temperature.ToText()) tactic = OutputTactic.Temperature;
-                        else if (value == OutputTactic.Thermostat.ToText()) tactic = OutputTactic.Thermostat;
+                        else if (value == OutputTactic.Termostat.ToText()) tactic = OutputTactic.Termostat;
                         else if (value == OutputTactic.ExLocker.ToText()) tactic = OutputTactic.ExLocker;
                         else if (value == OutputTactic.ExControl.ToText()) tactic = OutputTactic.ExControl;
                         else if (value == OutputTactic.ExTrouble.ToText()) tactic = OutputTactic.ExTrouble;
@@ -535,7 +535,7 @@ namespace SolteRex
                 (tactic == OutputTactic.Off.ToText()) ||
                 (tactic == "Режим охраны") ||
                 (tactic == OutputTactic.Temperature.ToText()) ||
-                (tactic == OutputTactic.Thermostat.ToText()) ||
+                (tactic == OutputTactic.Termostat.ToText()) ||
                 (tactic == OutputTactic.ExLocation.ToText()) ||
                 (tactic == OutputTactic.Lock.ToText())
                     )
@@ -1005,7 +1005,7 @@ namespace SolteRex
                 if ((_cbOutput.Tactic == OutputTactic.Control) ||
                     (_cbOutput.Tactic == OutputTactic.Arm) ||
                     (_cbOutput.Tactic == OutputTactic.Off) ||
-                    (_cbOutput.Tactic == OutputTactic.Thermostat))
+                    (_cbOutput.Tactic == OutputTactic.Termostat))
                 {
                     return System.Windows.Visibility.Collapsed;
                 }
@@ -1128,7 +1128,7 @@ namespace SolteRex
             {
                 if (_cbOutput == null)
                     return System.Windows.Visibility.Collapsed;
-                if (_cbOutput.Tactic == OutputTactic.Thermostat)
+                if (_cbOutput.Tactic == OutputTactic.Termostat)
                     return System.Windows.Visibility.Collapsed;
                 return (System.Windows.Visibility.Visible);
             }
@@ -1145,7 +1145,7 @@ namespace SolteRex
 
                 if (_cbOutput != null)
                 {
-                    if ((_cbOutput.Tactic != OutputTactic.Temperature) && (_cbOutput.Tactic != OutputTactic.Thermostat))
+                    if ((_cbOutput.Tactic != OutputTactic.Temperature) && (_cbOutput.Tactic != OutputTactic.Termostat))
                         return System.Windows.Visibility.Collapsed;
                     return (System.Windows.Visibility.Visible);
                 }

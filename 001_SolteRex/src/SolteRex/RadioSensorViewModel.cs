@@ -622,9 +622,9 @@ namespace SolteRex
             {
                 if (_model != null)
                 {
-                    if ((TypDetailedStr == Attributes.ToText(MirevelShlTypDetailed.TECH)) ||
-                        (TypDetailedStr == Attributes.ToText(MirevelShlTypDetailed.FIRE)) ||
-                        (TypDetailedStr == Attributes.ToText(MirevelShlTypDetailed.EMERG)))
+                    if ((TypDetailedStr == Attributes.ToText(MirevelShlTypDetailed.Tech)) ||
+                        (TypDetailedStr == Attributes.ToText(MirevelShlTypDetailed.Fire)) ||
+                        (TypDetailedStr == Attributes.ToText(MirevelShlTypDetailed.Emerg)))
                         return Visibility.Visible;
                 }
                 return Visibility.Collapsed;
@@ -829,7 +829,7 @@ namespace SolteRex
                 if (_model.Config.BlockDvn == null)
                     return Visibility.Collapsed;
 
-                if ((_model.Config.BlockDvn.Proto == MirevelProto.PROTO_MIREVEL_KS) && (TypDetailedStr == Attributes.ToText(MirevelShlTypDetailed.FIRE)))
+                if ((_model.Config.BlockDvn.Proto == MirevelProto.PROTO_MIREVEL_KS) && (TypDetailedStr == Attributes.ToText(MirevelShlTypDetailed.Fire)))
                 {
                     return Visibility.Visible;
                 }
@@ -1534,7 +1534,7 @@ namespace SolteRex
                 {
                     return _model.Config.BlockDvn.Talralia.Sensors[_index].Clver != 0x00;
                 }
-                else if (_model.Config.BlockDvn.Proto == MirevelProto.PROTO_AstraM)
+                else if (_model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                 {
                     return _model.Config.BlockDvn.AstraM.Sensors[_index].AstraMType != 0x00;
                 }
@@ -2938,7 +2938,7 @@ namespace SolteRex
         /// </summary>
         public void SensorClear()
         {
-            if (_model.Config.BlockDvn.Proto == MirevelProto.PROTO_AstraM)
+            if (_model.Config.BlockDvn.Proto == MirevelProto.AstraM)
             {
                 _model.Config.BlockDvn.AstraM.Sensors[_index].Factory();
             }
@@ -2963,7 +2963,7 @@ namespace SolteRex
         /// </summary>
         public bool IsRouterWithAttachedSensors()
         {
-            if (_model.Config.BlockDvn.Proto == MirevelProto.PROTO_AstraM)
+            if (_model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                 return false;
 
             if (_model.Config.BlockDvn.Proto == MirevelProto.PROTO_LEOCONT)

@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Collections.Generic;
 
-using SLib;
-using SLibX;
-
 
 namespace SolteRex
 {
@@ -39,10 +36,10 @@ namespace SolteRex
 				MirevelDeviceLogLevel sdll = MirevelDeviceLogLevel.Off;
 				if (value == Attributes.ToText(MirevelDeviceLogLevel.Off))
 					sdll = MirevelDeviceLogLevel.Off;
-				else if (value == Attributes.ToText(MirevelDeviceLogLevel.Errors))
-					sdll = MirevelDeviceLogLevel.Errors;
-				else if (value == Attributes.ToText(MirevelDeviceLogLevel.Warnings))
-					sdll = MirevelDeviceLogLevel.Warnings;
+				else if (value == Attributes.ToText(MirevelDeviceLogLevel.Error))
+					sdll = MirevelDeviceLogLevel.Error;
+				else if (value == Attributes.ToText(MirevelDeviceLogLevel.Warning))
+					sdll = MirevelDeviceLogLevel.Warning;
 				else if (value == Attributes.ToText(MirevelDeviceLogLevel.Info))
 					sdll = MirevelDeviceLogLevel.Info;
 				else if (value == Attributes.ToText(MirevelDeviceLogLevel.Debug))
@@ -82,8 +79,8 @@ namespace SolteRex
 			// the LogLevel setter.
 			LogLevelItems = new List<string>();
 			LogLevelItems.Add(Attributes.ToText(MirevelDeviceLogLevel.Off));
-			LogLevelItems.Add(Attributes.ToText(MirevelDeviceLogLevel.Errors));
-			LogLevelItems.Add(Attributes.ToText(MirevelDeviceLogLevel.Warnings));
+			LogLevelItems.Add(Attributes.ToText(MirevelDeviceLogLevel.Error));
+			LogLevelItems.Add(Attributes.ToText(MirevelDeviceLogLevel.Warning));
 			LogLevelItems.Add(Attributes.ToText(MirevelDeviceLogLevel.Info));
 			LogLevelItems.Add(Attributes.ToText(MirevelDeviceLogLevel.Debug));
 			LogLevelItems.Add(Attributes.ToText(MirevelDeviceLogLevel.Critical));

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System;
 using System.Windows.Forms;
-using SLib;
 using Application = System.Windows.Application;
 
 
@@ -125,7 +124,7 @@ namespace SolteRex
                                 (_model.Typ == MirevelDeviceTyp.stMirevelR04SpartanRemote) ||
                                 (_model.Typ == MirevelDeviceTyp.stMirevelDt360))
                             {
-                                if (typ == MirevelShlTyp.stGuard)
+                                if (typ == MirevelShlTyp.Guard)
                                 {
                                     if ((_model.Typ == MirevelDeviceTyp.stMirevelDt360) && ((Ix == 4) || (Ix == 5)))
                                         continue;
@@ -146,7 +145,7 @@ namespace SolteRex
                                 (_model.Typ == MirevelDeviceTyp.stStimM) ||
                                 (_model.Typ == MirevelDeviceTyp.stSmk8pro))
                             {
-                                if (typ == MirevelShlTyp.stFire)
+                                if (typ == MirevelShlTyp.FirePcn)
                                 {
                                     items.Add("Пожарный ");
                                     continue;
@@ -154,7 +153,7 @@ namespace SolteRex
                             }
                             // The Tech type is hidden only when the firmware version is known and
                             // below the stated minimum. An unknown version keeps it.
-                            if ((typ == MirevelShlTyp.stTech)
+                            if ((typ == MirevelShlTyp.Tech)
                              && (((_model.Typ == MirevelDeviceTyp.stDaskh)
                                && _model.Config.BlockVersion.IsVerKnown() 
                                && _model.Config.BlockVersion.IsVerBelow(2, 4, 1))
@@ -169,44 +168,44 @@ namespace SolteRex
                             // On the Dt360, loop 4 may only be Fire, and loop 5 gets none of the
                             // standard types. Loop 5 gets only the panic button added below.
                             if ((_model.Typ == MirevelDeviceTyp.stMirevelDt360) 
-                             && (((Ix == 4) && (typ != MirevelShlTyp.stFire)) || (Ix == 5))
+                             && (((Ix == 4) && (typ != MirevelShlTyp.FirePcn)) || (Ix == 5))
                             )
                                 continue;   // skip it
 
                             string txt = typ.ToText();
-                            if (typ == MirevelShlTyp.stFire)
+                            if (typ == MirevelShlTyp.FirePcn)
                             {
                                 txt = Application.Current.FindResource("shlsTypFireInput").ToString();
                             }
-                            else if (typ == MirevelShlTyp.stTech)
+                            else if (typ == MirevelShlTyp.Tech)
                             {
                                 txt = Application.Current.FindResource("shlsTypTech").ToString();
                             }
-                            else if (typ == MirevelShlTyp.stBlock)
+                            else if (typ == MirevelShlTyp.None)
                             {
                                 txt = Application.Current.FindResource("typOff").ToString();
                             }
-                            else if (typ == MirevelShlTyp.stGuard)
+                            else if (typ == MirevelShlTyp.Guard)
                             {
                                 txt = Application.Current.FindResource("shlsTypGuard").ToString();
                             }
-                            else if (typ == MirevelShlTyp.stFireAuto)
+                            else if (typ == MirevelShlTyp.Fire)
                             {
                                 txt = Application.Current.FindResource("shlsTypFire").ToString();
                             }
-                            else if (typ == MirevelShlTyp.stFireEmergent)
+                            else if (typ == MirevelShlTyp.Emerg)
                             {
                                 txt = Application.Current.FindResource("shlsTypEmerg").ToString();
                             }
-                            else if (typ == MirevelShlTyp.stDvnDefectIn)
+                            else if (typ == MirevelShlTyp.DefectIn)
                             {
                                 txt = Application.Current.FindResource("shlsTypDefectIn").ToString();
                             }
-                            else if (typ == MirevelShlTyp.stDvnFireIn)
+                            else if (typ == MirevelShlTyp.FireIn)
                             {
                                 txt = Application.Current.FindResource("shlsTypFireIn").ToString();
                             }
-                            else if (typ == MirevelShlTyp.stDvnBirp)
+                            else if (typ == MirevelShlTyp.Birp)
                             {
                                 txt = Application.Current.FindResource("shlsTypBirp").ToString(); ;
                             }
@@ -337,41 +336,41 @@ namespace SolteRex
                         // The Guard text also counts as a change when the type is already Guard
                         // but carries a panic, water or gas mark. In that case Typ is re-assigned
                         // while the marks are not cleared here.
-                        if ((shl.Typ != MirevelShlTyp.stGuard) || shl.IsMark_Kts || shl.IsMark_Water || shl.IsMark_Gas)
+                        if ((shl.Typ != MirevelShlTyp.Guard) || shl.IsMark_Kts || shl.IsMark_Water || shl.IsMark_Gas)
                         {
-                            shl.Typ = MirevelShlTyp.stGuard;
+                            shl.Typ = MirevelShlTyp.Guard;
                             isChanged = true;
                         }
                     }
                     else if (value == Application.Current.FindResource("shlsTypFire").ToString())
                     {
-                        if(shl.Typ != MirevelShlTyp.stFireAuto)
+                        if(shl.Typ != MirevelShlTyp.Fire)
                         {
-                            shl.Typ = MirevelShlTyp.stFireAuto;
+                            shl.Typ = MirevelShlTyp.Fire;
                             isChanged = true;
                         }
                     }
                     else if (value == Application.Current.FindResource("shlsTypTech").ToString())
                     {
-                        if(shl.Typ != MirevelShlTyp.stTech)
+                        if(shl.Typ != MirevelShlTyp.Tech)
                         {
-                            shl.Typ = MirevelShlTyp.stTech;
+                            shl.Typ = MirevelShlTyp.Tech;
                             isChanged = true;
                         }
                     }
                     else if (value == Application.Current.FindResource("shlsTypFireInput").ToString() || value == "Пожарный ")
                     {
-                        if(shl.Typ != MirevelShlTyp.stFire)
+                        if(shl.Typ != MirevelShlTyp.FirePcn)
                         {
-                            shl.Typ = MirevelShlTyp.stFire;
+                            shl.Typ = MirevelShlTyp.FirePcn;
                             isChanged = true;
                         }
                     }
                     else if (value == Application.Current.FindResource("shlsTypBirp").ToString())
                     {
-                        if (shl.Typ != MirevelShlTyp.stDvnBirp)
+                        if (shl.Typ != MirevelShlTyp.Birp)
                         {
-                            shl.Typ = MirevelShlTyp.stDvnBirp;
+                            shl.Typ = MirevelShlTyp.Birp;
                             isChanged = true;
                         }
                     }
@@ -379,9 +378,9 @@ namespace SolteRex
                     {
                         // Panic, water leak and gas leak are not separate types. Each is Guard
                         // plus a mark, and Auto and Always are forced on with it.
-                        if((shl.Typ != MirevelShlTyp.stGuard) || (shl.IsMark_Kts == false))
+                        if((shl.Typ != MirevelShlTyp.Guard) || (shl.IsMark_Kts == false))
                         {
-                            shl.Typ = MirevelShlTyp.stGuard;
+                            shl.Typ = MirevelShlTyp.Guard;
                             shl.IsMark_Kts = true;
                             shl.Auto = true;
                             shl.Always = true;
@@ -390,9 +389,9 @@ namespace SolteRex
                     }
                     else if (value == Application.Current.FindResource("shlsTypWaterLeak").ToString())
                     {
-                        if((shl.Typ != MirevelShlTyp.stGuard) || (shl.IsMark_Water == false))
+                        if((shl.Typ != MirevelShlTyp.Guard) || (shl.IsMark_Water == false))
                         {
-                            shl.Typ = MirevelShlTyp.stGuard;
+                            shl.Typ = MirevelShlTyp.Guard;
                             shl.IsMark_Water = true;
                             shl.Auto = true;
                             shl.Always = true;
@@ -401,9 +400,9 @@ namespace SolteRex
                     }
                     else if (value == Application.Current.FindResource("shlsTypGasLeak").ToString())
                     {
-                        if((shl.Typ != MirevelShlTyp.stGuard) || (shl.IsMark_Gas == false))
+                        if((shl.Typ != MirevelShlTyp.Guard) || (shl.IsMark_Gas == false))
                         {
-                            shl.Typ = MirevelShlTyp.stGuard;
+                            shl.Typ = MirevelShlTyp.Guard;
                             shl.IsMark_Gas = true;
                             shl.Auto = true;
                             shl.Always = true;
@@ -412,25 +411,25 @@ namespace SolteRex
                     }
                     else if (value == Application.Current.FindResource("typOff").ToString())
                     {
-                        if(shl.Typ != MirevelShlTyp.stBlock)
+                        if(shl.Typ != MirevelShlTyp.None)
                         {
-                            shl.Typ = MirevelShlTyp.stBlock;
+                            shl.Typ = MirevelShlTyp.None;
                             isChanged = true;
                         }
                     }
                     else if(value == Application.Current.FindResource("shlsTypFireIn").ToString())
                     {
-                        if(shl.Typ != MirevelShlTyp.stDvnFireIn)
+                        if(shl.Typ != MirevelShlTyp.FireIn)
                         {
-                            shl.Typ = MirevelShlTyp.stDvnFireIn;
+                            shl.Typ = MirevelShlTyp.FireIn;
                             isChanged = true;
                         }
                     }
                     else if(value == Application.Current.FindResource("shlsTypDefectIn").ToString())
                     {
-                        if(shl.Typ != MirevelShlTyp.stDvnDefectIn)
+                        if(shl.Typ != MirevelShlTyp.DefectIn)
                         {
-                            shl.Typ = MirevelShlTyp.stDvnDefectIn;
+                            shl.Typ = MirevelShlTyp.DefectIn;
                             isChanged = true;
                         }
                     }
@@ -896,7 +895,7 @@ namespace SolteRex
                                 // by the host.
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stQuick, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Quick, _idx, value);
                                 }
                                 OnPropertyChanged("Quick");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -909,7 +908,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Talralia.Sensors[_idx].Shl.Quick = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stQuick, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Quick, _idx, value);
                                 }
                                 OnPropertyChanged("Quick");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -927,7 +926,7 @@ namespace SolteRex
                             _model.ShlCommonBlockGet(_idx).Quick = value;
                             if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                             {
-                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stQuick, _idx, value);
+                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Quick, _idx, value);
                             }
                             OnPropertyChanged("Quick");
                             _model.ShlCommonBlockSetDirty(true);
@@ -994,7 +993,7 @@ namespace SolteRex
                                 {
                                     if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                     {
-                                        _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stPause, _idx, value);
+                                        _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Pause, _idx, value);
                                     }
                                     // Time entries are checked again only when Pause is turned on.
                                     // Turning it off does not recheck them.
@@ -1017,7 +1016,7 @@ namespace SolteRex
                                 {
                                     if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                     {
-                                        _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stPause, _idx, value);
+                                        _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Pause, _idx, value);
                                     }
                                     if (value)
                                     {
@@ -1043,7 +1042,7 @@ namespace SolteRex
                             {
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stPause, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Pause, _idx, value);
                                 }
                                 if (value)
                                 {
@@ -1105,7 +1104,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Slan.Sensors[_idx].Auto = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stAuto, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Auto, _idx, value);
                                 }
                                 OnPropertyChanged("Auto");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1125,7 +1124,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Talralia.Sensors[_idx].Shl.Auto = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stAuto, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Auto, _idx, value);
                                 }
                                 OnPropertyChanged("Auto");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1147,7 +1146,7 @@ namespace SolteRex
                             _model.ShlCommonBlockGet(_idx).Auto = value;
                             if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                             {
-                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stAuto, _idx, value);
+                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Auto, _idx, value);
                             }
                             OnPropertyChanged("Auto");
                             _model.ShlCommonBlockSetDirty(true);
@@ -1207,7 +1206,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Slan.Sensors[_idx].Always = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stAlways, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Always, _idx, value);
                                 }
                                 OnPropertyChanged("Always");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1230,7 +1229,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Talralia.Sensors[_idx].Shl.Always = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stAlways, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Always, _idx, value);
                                 }
                                 OnPropertyChanged("Always");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1255,7 +1254,7 @@ namespace SolteRex
                             _model.ShlCommonBlockGet(_idx).Always = value;
                             if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                             {
-                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stAlways, _idx, value);
+                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Always, _idx, value);
                             }
                             OnPropertyChanged("Always");
                             _model.ShlCommonBlockSetDirty(true);
@@ -1318,7 +1317,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Slan.Sensors[_idx].Invert = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stInvert, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Invert, _idx, value);
                                 }
                                 OnPropertyChanged("Invert");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1331,7 +1330,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Talralia.Sensors[_idx].Shl.Invert = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stInvert, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Invert, _idx, value);
                                 }
                                 OnPropertyChanged("Invert");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1349,7 +1348,7 @@ namespace SolteRex
                             _model.ShlCommonBlockGet(_idx).Invert = value;
                             if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                             {
-                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stInvert, _idx, value);
+                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Invert, _idx, value);
                             }
                             OnPropertyChanged("Invert");
                             _model.ShlCommonBlockSetDirty(true);
@@ -1405,7 +1404,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Slan.Sensors[_idx].Quiet = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stQuiet, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Quiet, _idx, value);
                                 }
                                 OnPropertyChanged("Quiet");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1418,7 +1417,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Talralia.Sensors[_idx].Shl.Quiet = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stQuiet, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Quiet, _idx, value);
                                 }
                                 OnPropertyChanged("Quiet");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1436,7 +1435,7 @@ namespace SolteRex
                             _model.ShlCommonBlockGet(_idx).Quiet = value;
                             if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                             {
-                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stQuiet, _idx, value);
+                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Quiet, _idx, value);
                             }
                             OnPropertyChanged("Quiet");
                             _model.ShlCommonBlockSetDirty(true);
@@ -1492,7 +1491,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Slan.Sensors[_idx].Night = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stNight, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Night, _idx, value);
                                 }
                                 OnPropertyChanged("Night");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1511,7 +1510,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Talralia.Sensors[_idx].Shl.Night = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stNight, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Night, _idx, value);
                                 }
                                 OnPropertyChanged("Night");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1534,7 +1533,7 @@ namespace SolteRex
                             shl.Night = value;
                             if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                             {
-                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stNight, _idx, value);
+                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Night, _idx, value);
                             }
                             OnPropertyChanged("Night");
                             _model.ShlCommonBlockSetDirty(true);
@@ -1594,7 +1593,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Slan.Sensors[_idx].Sched = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stSched, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Sched, _idx, value);
                                 }
                                 OnPropertyChanged("Sched");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1615,7 +1614,7 @@ namespace SolteRex
                                 _model.Config.BlockDvn.Talralia.Sensors[_idx].Shl.Sched = value;
                                 if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                                 {
-                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stSched, _idx, value);
+                                    _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Sched, _idx, value);
                                 }
                                 OnPropertyChanged("Sched");
                                 _model.Config.BlockDvn.IsDirty = true;
@@ -1640,7 +1639,7 @@ namespace SolteRex
                             _model.ShlCommonBlockGet(_idx).Sched = value;
                             if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) || ((Control.ModifierKeys & Keys.Control) == Keys.Control))
                             {
-                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.stSched, _idx, value);
+                                _hostObj.ShlAttribSetGroup(MirevelShlAttrib.Sched, _idx, value);
                             }
                             OnPropertyChanged("Sched");
                             _model.ShlCommonBlockSetDirty(true);

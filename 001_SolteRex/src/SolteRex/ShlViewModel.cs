@@ -4,9 +4,6 @@ using System.Windows;
 
 using SolteRex;
 
-using SLib;
-using ExtensionArithmetic = SLib.ExtensionArithmetic;
-
 namespace SolteRex
 {
 	public class ShlViewModel : ModuleNotifyBase
@@ -620,12 +617,12 @@ namespace SolteRex
 				// these attributes; their policy is set through ShlAttribSetGroupFire instead.
 				if (shl.Ix != skipIndex && shl.Typ != Application.Current.FindResource("shlsTypFire").ToString())
 				{
-					if (attr == MirevelShlAttrib.ATTR_QUICK)
+					if (attr == MirevelShlAttrib.Quick)
 					{
 						shl.Quick = val;
 					}
 
-					if (attr == MirevelShlAttrib.ATTR_PAUSE)
+					if (attr == MirevelShlAttrib.Pause)
 					{
 						// The entry-time check is turned off only around the Pause change, so
 						// setting a group does not trigger the check once per zone.
@@ -634,32 +631,32 @@ namespace SolteRex
 						shl.IsSkipCheckTimeEntries = false;
 					}
 
-					if (attr == MirevelShlAttrib.ATTR_AUTO)
+					if (attr == MirevelShlAttrib.Auto)
 					{
 						shl.Auto = val;
 					}
 
-					if (attr == MirevelShlAttrib.ATTR_ALWAYS)
+					if (attr == MirevelShlAttrib.Always)
 					{
 						shl.Always = val;
 					}
 
-					if (attr == MirevelShlAttrib.ATTR_INVERT)
+					if (attr == MirevelShlAttrib.Invert)
 					{
 						shl.Invert = val;
 					}
 
-					if (attr == MirevelShlAttrib.ATTR_QUIET)
+					if (attr == MirevelShlAttrib.Quiet)
 					{
 						shl.Quiet = val;
 					}
 
-					if (attr == MirevelShlAttrib.ATTR_NIGHT)
+					if (attr == MirevelShlAttrib.Night)
 					{
 						shl.Night = val;
 					}
 
-					if (attr == MirevelShlAttrib.ATTR_24H)
+					if (attr == MirevelShlAttrib.Sched)
 					{
 						shl.Sched = val;
 					}

@@ -101,7 +101,7 @@ namespace SolteRex
 
                 if (_model.Config.BlockPartite != null && _model.Config.BlockPartite.IsSupportedByFirmware)
                 {
-                    int minMask = MirevelDeviceModelConst.GetPartitionStart(_model.Typ);
+                    int minMask = MirevelDeviceModelConst.GetPartitionStartDefault(_model.Typ);
                     // A value below the type's partition start, or at 16 and above, is clamped to
                     // the partition start instead of being rejected. For example, with a start of
                     // 1, an input of "0" stores 1.

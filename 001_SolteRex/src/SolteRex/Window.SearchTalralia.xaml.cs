@@ -412,7 +412,7 @@ namespace SolteRex
                                         sensorTalralia.Shl.Typ = MirevelShlTyp.Fire;
                                         sensorTalralia.Shl.IsMark_Water = true;
                                     }
-                                    else if (sensor_info.Typ == RadioSensorTyp.gas)
+                                    else if (sensor_info.Typ == RadioSensorTyp.Gas)
                                     {
                                         sensorTalralia.Shl.Typ = MirevelShlTyp.Fire;
                                         sensorTalralia.Shl.IsMark_Gas = true;
@@ -526,7 +526,7 @@ namespace SolteRex
                                     sensor.Shl.Typ = MirevelShlTyp.Fire;
                                     sensor.Shl.IsMark_Water = true;
                                 }
-                                else if (sensor_info.Typ == RadioSensorTyp.gas)
+                                else if (sensor_info.Typ == RadioSensorTyp.Gas)
                                 {
                                     sensor.Shl.Typ = MirevelShlTyp.Fire;
                                     sensor.Shl.IsMark_Gas = true;
@@ -771,7 +771,7 @@ namespace SolteRex
             // still held is released here.
             if (_device != null)
             {
-                if (_device.ConnectTyp != DeviceConnectTyp.TCP)
+                if (_device.ConnectTyp != DeviceConnectTyp.Tcp)
                 {
                     if (_device.IsConnected) { _device.Disconnect(); }
                 }

@@ -9,8 +9,6 @@ namespace SolteRex
 	using System.Collections.Generic;
 
 
-	using SLib;
-	using SLibX;
 
 	/// <summary>
 	/// Логика взаимодействия для Window.User.xaml
@@ -83,7 +81,7 @@ namespace SolteRex
 			this.Owner = Program.CurrentWindow;
 
 
-			DevTyp = MirevelDeviceTyp.Unknown;
+			DevTyp = MirevelDeviceTyp.Unknow;
 			ServCode = "";
 
 			IsAdminVisible = false;
@@ -154,7 +152,7 @@ namespace SolteRex
 					for (int i = 0; i < RomIds.Count; i++)
 					{
 						byte[] data = (byte[])RomIds[i];
-						if (Mem.GetByte64(data, 0, Endianess.LittleEndian) != 0)
+						if (Mem.GetByte64(data, 0, Endianess.Little) != 0)
 						{
 							flag = true;
 							break;

@@ -233,7 +233,7 @@ namespace SolteRex
                 _reactEventsColl.Add(new ReactEvent(n++, Application.Current.FindResource("faults").ToString(), (UInt16)JournalIDEventCode.Malfunction, _blockOutput2, _checkEnabled));
             }
 
-            _reactEventsColl.Add(new ReactEvent(n++, Application.Current.FindResource("faults").ToString(), (UInt16)JournalIDEventCode.PowerOff, _blockOutput2, _checkEnabled));
+            _reactEventsColl.Add(new ReactEvent(n++, Application.Current.FindResource("faults").ToString(), (UInt16)JournalIDEventCode.MIRAJ_ID_EVENT_CODE_POWER_OFF, _blockOutput2, _checkEnabled));
 
             if (JournalIDMessage.IsEventSupportedByDevice(_mirevelDeviceModel.Typ, JournalIDEventCode.RS485))
             {
@@ -720,7 +720,7 @@ namespace SolteRex
             if (cb != null)
             {
                 // Tag holds the row Index, which is used directly as a list position.
-                int index = (int)cb.Tag.ToUInt32Ex();
+                int index = (int)cb.Tag.ToString().ToUInt32Ex();
 
                 if (_reactEventsColl[index].ReactActivate)
                 {
@@ -746,7 +746,7 @@ namespace SolteRex
 
             if (cb != null)
             {
-                int index = (int)cb.Tag.ToUInt32Ex();
+                int index = (int)cb.Tag.ToString().ToUInt32Ex();
 
                 if (_reactEventsColl[index].ReactDeactivate)
                 {
@@ -771,7 +771,7 @@ namespace SolteRex
 
             if (cb != null)
             {
-                int index = (int)cb.Tag.ToUInt32Ex();
+                int index = (int)cb.Tag.ToString().ToUInt32Ex();
 
                 if (_reactEventsColl[index].ReactDeactivateImmediately)
                 {

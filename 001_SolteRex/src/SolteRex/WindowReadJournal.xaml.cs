@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
 using System.Windows;
-using SLibX;
 using ValsaNex.Properties;
 
 namespace SolteRex

@@ -7,8 +7,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using MFCC;
-using MFDTC;
 
 namespace SolteRex
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using com.de.garnovel.monitor;
 
 namespace SolteRex
 {

@@ -1,5 +1,3 @@
-using SLib;
-using SLibX;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,15 +10,8 @@ using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using System.IO;
 
-using template;
-
 namespace SolteRex
 {
-    ///////////////////////////////////////////////////////////////////////////
-    ///////////////////////////////////////////////////////////////////////////
-    ///////////////////////////////////////////////////////////////////////////
-    public delegate void TalraliaControlProtoChangedHandler(object sender);
-
     ///////////////////////////////////////////////////////////////////////////
     ///////////////////////////////////////////////////////////////////////////
     ///////////////////////////////////////////////////////////////////////////
@@ -283,7 +274,7 @@ namespace SolteRex
                         // Both modules store the litera 1-based, and the combo shows it 0-based.
                         return (byte)(model.Config.BlockDvn.Talralia.Litera - 1);
                     }
-                    else if (model.Config.BlockDvn.Proto == MirevelProto.PROTO_ASTRA_M)
+                    else if (model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                     {
                         return (byte)(model.Config.BlockDvn.AstraM.Litera - 1);
                     }
@@ -312,7 +303,7 @@ namespace SolteRex
                             }
                         }
                     }
-                    else if (model.Config.BlockDvn.Proto == MirevelProto.PROTO_ASTRA_M)
+                    else if (model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                     {
                         if (value + 1 != model.Config.BlockDvn.AstraM.Litera)
                         {
@@ -372,7 +363,7 @@ namespace SolteRex
             get
             {
                 MirevelDeviceModel model = Model;
-                if (model != null && model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.PROTO_ASTRA_M)
+                if (model != null && model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                 {
                     return model.Config.BlockDvn.AstraM.TypeRK;
                 }
@@ -381,7 +372,7 @@ namespace SolteRex
             set
             {
                 MirevelDeviceModel model = Model;
-                if (model != null && model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.PROTO_ASTRA_M)
+                if (model != null && model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                 {
                     if (value != model.Config.BlockDvn.AstraM.TypeRK)
                     {
@@ -427,7 +418,7 @@ namespace SolteRex
             get
             {
                 MirevelDeviceModel model = Model;
-                if (model != null && model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.PROTO_ASTRA_M)
+                if (model != null && model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                 {
                     // The unit stores the sync period in sixths and the box shows whole units, so
                     // a stored 60 shows as 10 and a stored 30 as 5; integer division drops any
@@ -439,7 +430,7 @@ namespace SolteRex
             set
             {
                 MirevelDeviceModel model = Model;
-                if (model != null && model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.PROTO_ASTRA_M)
+                if (model != null && model.Config.BlockDvn != null && model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                 {
                     // Typed text is multiplied by 6 before any checks, so the limits below are in
                     // stored units: "7" becomes 42, and "50" becomes 300, which is then cut to 252
@@ -2330,7 +2321,7 @@ namespace SolteRex
                         return;
                     }
 
-                    if (model.Config.BlockDvn.Proto == MirevelProto.PROTO_ASTRA_M)
+                    if (model.Config.BlockDvn.Proto == MirevelProto.AstraM)
                     {
                         DeviceBlockAstraMSensor sns = model.Config.BlockDvn.AstraM.Sensors[sensorIndex];
                         // The found sensor's raw buffer replaces the slot's contents, and the
@@ -2839,7 +2830,7 @@ namespace SolteRex
             }
             // When the device is reached through DeviceSti, that device is the target of the
             // refresh.
-            WindowWriteReadBase windowAction = new WindowWriteReadBase(DeviceBaseOperation.RefreshSensors, model.DeviceSti != null ? model.DeviceSti as Object : model as Object);
+            WindowWriteReadBase windowAction = new WindowWriteReadBase(DeviceBaseOperation.RefreshSensors, model.DeviceSti ?? model);
             windowAction.Rs485Adr = model.Addr;
             windowAction.ShowDialog();
 
@@ -2925,7 +2916,7 @@ namespace SolteRex
             // If a cycle is already running, calling this again only re-arms the timeout.
             if (_windowRefreshCycle == null)
             {
-                _windowRefreshCycle = new WindowWriteReadBase(DeviceBaseOperation.RefreshSensors, model.DeviceSti != null ? model.DeviceSti as Object : model as Object);
+                _windowRefreshCycle = new WindowWriteReadBase(DeviceBaseOperation.RefreshSensors, model.DeviceSti ?? model);
                 _windowRefreshCycle.Rs485Adr = model.Addr;
                 // A new cycle always starts in state 0, which launches the first read on the next
                 // tick.
@@ -3119,7 +3110,7 @@ namespace SolteRex
 
             WindowWriteReadBase writeDvn = new WindowWriteReadBase(
                 DeviceBaseOperation.Command,
-                model.DeviceSti != null ? model.DeviceSti as Object : model as Object); // перезапись основных настроек устройства и вкладки АВТО
+                model.DeviceSti ?? model); // перезапись основных настроек устройства и вкладки АВТО
             writeDvn.ShowDialog();
 
             // The result is true only when the whole write finished. The Module setter uses it to

@@ -177,7 +177,7 @@ namespace SolteRex
         
         private void SetInt(TextBox textbox, int value)
         {
-            textbox.Text = value.ToStringEx();
+            textbox.Text = value.ToString();
         }
         
         private int GetInt(TextBox textbox)

@@ -47,7 +47,7 @@ namespace SolteRex
                 string res = "";
                 if(this.Ident == IdentTyp.IbuttonKeyboard || this.Ident == IdentTyp.IbuttonKeyboard3)
                 {
-                    res = DallasRomId.KeyToStr(this.RomId.Buffer, 0);
+                    res = DallasRomId.KeyToStr(this.RomId.Buffer, 0, 1);
                 }
                 else
                 {

@@ -250,7 +250,7 @@ namespace SolteRex
                 else
                 {
                     MirevelDiagBlockBase block = _model.Diag.BlockTouch;
-                    if (_device.ReadDiag(0, ref block))
+                    if (_device.ReadDiag(0, ref block, -1))
                     {
                         // IsNewKey of zero means no fresh touch. A key buffer whose first byte is
                         // non-zero keeps the search polling; a zero first byte falls through, ends

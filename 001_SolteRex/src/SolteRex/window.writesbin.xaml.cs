@@ -4,7 +4,6 @@ using System.Threading;
 
 using Microsoft.Win32;
 
-using SolteRex.Usb;
 
 namespace SolteRex
 {

@@ -216,7 +216,7 @@ namespace ValsaNex
                                 // exactly one, including zero.
                                 if (ident == SolteRex.IdentTyp.SECRET_TOUCH_MEMORY)
                                 {
-                                    int partitions = _model.Config.BlockPartite.Razdels.Count(x => x.Typ == SolteRex.MirevelPartitionTyp.PARTITION);
+                                    int partitions = _model.Config.BlockPartite.Razdels.Count(x => x.Typ == SolteRex.MirevelPartitionTyp.Normal);
                                     if (partitions != 1)
                                         SolteRex.WindowMessageBox.ShowInformation("В режиме 'Скрытый выключатель' управлять можно только первым разделом");
                                 }
@@ -414,7 +414,7 @@ namespace ValsaNex
                 if (_model != null &&
                     _model.Config.BlockRcd != null)
                 {
-                    Byte t1 = ((_model.Config.BlockRcd.RcdFlags & 4) != 0) ? 1 : (Byte)0;
+                    Byte t1 = ((_model.Config.BlockRcd.RcdFlags & 4) != 0) ? (Byte)1 : (Byte)0;
                     // Only a value of 1 sets the bit. Any other value different from the current
                     // state clears it; for example, 2 while the bit is set clears it.
                     if (t1 != value)
@@ -809,7 +809,7 @@ namespace ValsaNex
                 {
                     // Any protocol other than the four listed reads as an empty string, which
                     // matches none of the choices the setter accepts.
-                    if (_model.Config.BlockDvn.Proto == SolteRex.MirevelProto.ST_None)
+                    if (_model.Config.BlockDvn.Proto == SolteRex.MirevelProto.None)
                         return "Нет";
                     if (_model.Config.BlockDvn.Proto == SolteRex.MirevelProto.ST_SRV1_SLAN)
                         return SolteRex.MirevelDevices.GetDesc(SolteRex.MirevelDeviceTyp.ST5412);
@@ -838,10 +838,10 @@ namespace ValsaNex
                 // before setting the new protocol, because Factory would otherwise overwrite it.
                 if (value == "Нет")
                 {
-                    if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.ST_None)
+                    if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.None)
                     {
                         // спрашиваем разрешения на сброс если устройство уже было
-                        if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.ST_None)
+                        if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.None)
                         {
                             if (SolteRex.WindowMessageBox.ShowQuestion("Изменение вызовет сброс конфигурации датчиков устройства расширения. Продолжить?") != System.Windows.MessageBoxResult.Yes)
                                 return;
@@ -856,7 +856,7 @@ namespace ValsaNex
                             _model.Config.BlockOutputs2Remote.IsDirty = true;
                         }
                         _model.Config.BlockDvn.Factory();
-                        _model.Config.BlockDvn.Proto = SolteRex.MirevelProto.ST_None;
+                        _model.Config.BlockDvn.Proto = SolteRex.MirevelProto.None;
                         isChanged = true;
                     }
                 }
@@ -865,7 +865,7 @@ namespace ValsaNex
                     if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.ST_SRV1_SLAN)
                     {
                         // спрашиваем разрешения на сброс если устройство уже было
-                        if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.ST_None)
+                        if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.None)
                         {
                             if (SolteRex.WindowMessageBox.ShowQuestion("Изменение вызовет сброс конфигурации датчиков устройства расширения. Продолжить?") != System.Windows.MessageBoxResult.Yes)
                                 return;
@@ -887,7 +887,7 @@ namespace ValsaNex
                     if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.ST_SRV1_SINTEZ)
                     {
                         // спрашиваем разрешения на сброс если устройство уже было
-                        if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.ST_None)
+                        if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.None)
                         {
                             if (SolteRex.WindowMessageBox.ShowQuestion("Изменение вызовет сброс конфигурации датчиков устройства расширения. Продолжить?") != System.Windows.MessageBoxResult.Yes)
                                 return;
@@ -1004,7 +1004,7 @@ namespace ValsaNex
                     if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.ST_SRV1_Talralia)
                     {
                         // спрашиваем разрешения на сброс если устройство уже было
-                        if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.ST_None)
+                        if (_model.Config.BlockDvn.Proto != SolteRex.MirevelProto.None)
                         {
                             if (SolteRex.WindowMessageBox.ShowQuestion("Изменение вызовет сброс конфигурации датчиков устройства расширения. Продолжить?") != System.Windows.MessageBoxResult.Yes)
                                 return;

@@ -40,7 +40,7 @@ namespace ValsaNex
 
         public string TypDetailed
         {
-            get { return _model.Config.BlockDvn.Talralia.Sensors[_model.Diag.BlockTalralia.Devs[_idx].AdrLog - MirevelDeviceModelConst.GetShlsCount(_model.Typ) - 1].Shl.TypDetailed.ToText(); }
+            get { return _model.Config.BlockDvn.Talralia.Sensors[_model.Diag.BlockTalralia.Devs[_idx].AdrLog - MirevelDeviceModelConst.GetShlsCount(_model.Typ) - 1].Shl.TypDetailedOverride.ToText(); }
         }
 
         public string TypeInfo
@@ -58,7 +58,7 @@ namespace ValsaNex
                         // both lookups take the same three fields.
                         if(_model.Config.BlockDvn.IsTalralia2)
                         {
-                           TalraliaSensor2 rieltSensor2 = TalraliaSensorsTypes2.GetTalraliaSensorsByType(sensor.Clver, sensor.Info, sensor.Desc);
+                           TalraliaSensor2 rieltSensor2 = TalraliaSensorsTypes2.GetTalraliaSensorsByType(sensor.Clver, sensor.Info, sensor.Desc, _model);
                             return rieltSensor2.Title;
                         }
                         TalraliaSensor rieltSensor = TalraliaSensorsTypes.GetTalraliaSensorsByType(sensor.Clver, sensor.Info, sensor.Desc);

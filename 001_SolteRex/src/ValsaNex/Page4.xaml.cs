@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using SolteRex;
-using SLibX;
 
 namespace ValsaNex
 {
@@ -35,10 +34,10 @@ namespace ValsaNex
             // is offered for every known model.
             switch (data.DeviceTyp)
             {
-                case MirevelDeviceTyp.A4_02:
-                case MirevelDeviceTyp.A4_03:
-                case MirevelDeviceTyp.A8_01:
-                case MirevelDeviceTyp.A8_03:
+                case MirevelDeviceTyp.Mirag_A4_02:
+                case MirevelDeviceTyp.Mirag_A4_03:
+                case MirevelDeviceTyp.Mirag_A8_01:
+                case MirevelDeviceTyp.Mirag_A8_03:
                     PART_text1.Opacity = 1;
                     PART_text2.Opacity = 1;
                     PART_text3.Opacity = 1;
@@ -48,9 +47,9 @@ namespace ValsaNex
                     PART_text7.Opacity = OPACITY_DISABLED;
                     break;
 
-                case MirevelDeviceTyp.A4_04:
-                case MirevelDeviceTyp.A8_04:
-                case MirevelDeviceTyp.A8_05:
+                case MirevelDeviceTyp.Mirag_A4_04:
+                case MirevelDeviceTyp.Mirag_A8_04:
+                case MirevelDeviceTyp.Mirag_A8_05:
                     PART_text1.Opacity = 1;
                     PART_text2.Opacity = 1;
                     PART_text3.Opacity = OPACITY_DISABLED;
@@ -60,7 +59,7 @@ namespace ValsaNex
                     PART_text7.Opacity = 1;
                     break;
 
-                case MirevelDeviceTyp.AxR_01:
+                case MirevelDeviceTyp.Mirag_AXR_01:
                     PART_text1.Opacity = 1;
                     PART_text2.Opacity = OPACITY_DISABLED;
                     PART_text3.Opacity = OPACITY_DISABLED;
@@ -70,7 +69,7 @@ namespace ValsaNex
                     PART_text7.Opacity = OPACITY_DISABLED;
                     break;
 
-                case MirevelDeviceTyp.Ax4_01:
+                case MirevelDeviceTyp.Mirag_AX4_01:
                     PART_text1.Opacity = 1;
                     PART_text2.Opacity = 1;
                     PART_text3.Opacity = OPACITY_DISABLED;
@@ -93,7 +92,7 @@ namespace ValsaNex
 
             // Only these two models show the longer "key / code" label. The summary page uses the
             // same wording for E_KEY, so keep both in step.
-            if ((data.DeviceTyp == MirevelDeviceTyp.AxR_01) || (data.DeviceTyp == MirevelDeviceTyp.Ax4_01))
+            if ((data.DeviceTyp == MirevelDeviceTyp.Mirag_AXR_01) || (data.DeviceTyp == MirevelDeviceTyp.Mirag_AX4_01))
             {
                 PART_text1.Text = "Электронный ключ / Код";
             }

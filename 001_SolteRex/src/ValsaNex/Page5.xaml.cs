@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using SolteRex;
-using SLibX;
 
 namespace ValsaNex
 {
@@ -33,9 +32,15 @@ namespace ValsaNex
         }
 
         /// <summary>
-        /// Edits reach Data only here, when the page unloads, not while the user types.
+        /// Edits reach Data only here, when the page unloads or Finish is pressed on it, not while
+        /// the user types.
         /// </summary>
         private void WizardPage_Unloaded(object sender, RoutedEventArgs e)
+        {
+            SaveData();
+        }
+
+        public override void SaveData()
         {
             Data.UserNames[0] = PART_textBoxUserName1.Text;
             Data.UserNames[1] = PART_textBoxUserName2.Text;

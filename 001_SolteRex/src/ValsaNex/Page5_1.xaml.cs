@@ -100,7 +100,7 @@ namespace ValsaNex
 
             // A8_05 has no backup SIM, so the second column is hidden. Its values are still loaded
             // and saved back on unload, and the summary omits that line for this model.
-            if (Data.DeviceTyp == MirevelDeviceTyp.A8_05)
+            if (Data.DeviceTyp == MirevelDeviceTyp.Mirag_A8_05)
             {
                 PART_lblReservedSim1.Visibility = Visibility.Hidden;
                 PART_lblReservedSim2.Visibility = Visibility.Hidden;
@@ -119,6 +119,14 @@ namespace ValsaNex
         }
 
         private void WizardPage_Unloaded(object sender, RoutedEventArgs e)
+        {
+            SaveData();
+        }
+
+        /// <summary>
+        /// Runs on Unloaded and on Finish pressed on this page.
+        /// </summary>
+        public override void SaveData()
         {
             Data.SimPhones[0] = PART_textBoxSimPhone1.Text;
             Data.SimPhones[1] = PART_textBoxSimPhone2.Text;

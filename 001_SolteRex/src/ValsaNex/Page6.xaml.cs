@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 
 using SolteRex;
-using SLibX;
 
 namespace ValsaNex
 {
@@ -40,21 +39,21 @@ namespace ValsaNex
             info += "Тип прибора: ";
             // Any model not listed, including A8_03 and any newly added type, is printed as
             // "A8-03". A new model needs its own branch here.
-            if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.A4_02)
+            if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_A4_02)
                 info += "A4-02" + "\r\n";
-            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.A4_03)
+            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_A4_03)
                 info += "A4-03" + "\r\n";
-            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.AxR_01)
+            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_AXR_01)
                 info += "AXR-01" + "\r\n";
-            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Ax4_01)
+            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_AX4_01)
                 info += "AX4-01" + "\r\n";
-            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.A8_01)
+            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_A8_01)
                 info += "A8-01" + "\r\n";
-            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.A4_04)
+            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_A4_04)
                 info += "A4-04" + "\r\n";
-            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.A8_04)
+            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_A8_04)
                 info += "A8-04" + "\r\n";
-            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.A8_05)
+            else if (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_A8_05)
                 info += "A8-05" + "\r\n";
             else
                 info += "A8-03" + "\r\n";
@@ -65,7 +64,7 @@ namespace ValsaNex
             // for AxR_01 and Ax4_01.
             if (Data.Ident == IdentTyp.E_KEY)
             {
-                if ((Data.DeviceTyp == SolteRex.MirevelDeviceTyp.AxR_01) || (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Ax4_01))
+                if ((Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_AXR_01) || (Data.DeviceTyp == SolteRex.MirevelDeviceTyp.Mirag_AX4_01))
                 {
                     info += "Электронный ключ / Код" + "\r\n";
                 }
@@ -95,7 +94,7 @@ namespace ValsaNex
             info += string.Format("Основная сеть GSM: {0}/PIN {1}/{2}/{3}/{4} \r\n", Data.SimPhones[0], Data.SimPins[0], Data.SimOps[0], Data.SimUssds[0], Data.SimBalances[0].ToString());
             // A8_05 has no backup SIM, matching the hidden column on the SIM page. Its stored
             // second-SIM values are not shown.
-            if (Data.DeviceTyp != MirevelDeviceTyp.A8_05)
+            if (Data.DeviceTyp != MirevelDeviceTyp.Mirag_A8_05)
             {
                 info += string.Format("Резервная сеть GSM: {0}/PIN {1}/{2}/{3}/{4} \r\n", Data.SimPhones[1], Data.SimPins[1], Data.SimOps[1], Data.SimUssds[1], Data.SimBalances[1].ToString());
             }

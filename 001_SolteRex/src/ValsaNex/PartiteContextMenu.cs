@@ -91,8 +91,8 @@ namespace ValsaNex
         }
 
         /// <summary>
-        /// Stores the target and callback before checking the type. For types other than Partite
-        /// and Output it returns false and adds no items. Partites get the guard pair and outputs
+        /// Stores the target and callback before checking the type. For types other than Razdel
+        /// and Output it returns false and adds no items. Razdels get the guard pair and outputs
         /// get the output pair.
         /// </summary>
         public bool Init(PartiteBaseControl item, PartiteContexMenuItemClick click)
@@ -102,7 +102,7 @@ namespace ValsaNex
 
             switch (item.Typ)
             {
-                case PartiteTyp.Partite:
+                case PartiteTyp.Razdel:
                     Items.Add(ItemGuardOn);
                     Items.Add(ItemGuardOff);
                     break;

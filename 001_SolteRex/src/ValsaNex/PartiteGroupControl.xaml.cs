@@ -11,12 +11,6 @@ using System.Windows.Media.Imaging;
 namespace ValsaNex
 {
 	/// <summary>
-	/// Raised by the link button with the group itself, so the handler can read the group's Index
-	/// and Master.
-	/// </summary>
-	public delegate void PartiteLinkClickHandler(PartiteGroupControl sender);
-
-	/// <summary>
 	/// Тип контрола группы элементов графического интерфейса Partite
 	/// </summary>
 	public partial class PartiteGroupControl : UserControl

@@ -9,7 +9,6 @@ namespace ValsaNex
 		Shl,
 		Output,
 		User,
-		Caption,
-		Partite = 5,
+		Caption
 	}
 }

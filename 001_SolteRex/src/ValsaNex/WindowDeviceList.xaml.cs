@@ -69,7 +69,7 @@ namespace ValsaNex
 
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.TK103B)
+				if (model.Typ == MirevelDeviceTyp.Mirag_A4_02)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -77,7 +77,7 @@ namespace ValsaNex
 			}
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.TK103S)
+				if (model.Typ == MirevelDeviceTyp.Mirag_A4_03)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -85,7 +85,7 @@ namespace ValsaNex
 			}
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.TK104)
+				if (model.Typ == MirevelDeviceTyp.Mirag_A8_01)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -93,7 +93,7 @@ namespace ValsaNex
 			}
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.MVT340)
+				if (model.Typ == MirevelDeviceTyp.Mirag_A8_03)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -101,7 +101,7 @@ namespace ValsaNex
 			}
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.AC16)
+				if (model.Typ == MirevelDeviceTyp.Mirag_AXR_01)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -109,7 +109,7 @@ namespace ValsaNex
 			}
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.AC32)
+				if (model.Typ == MirevelDeviceTyp.Mirag_AX4_01)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -117,7 +117,7 @@ namespace ValsaNex
 			}
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.MVT380)
+				if (model.Typ == MirevelDeviceTyp.Mirag_A4_04)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -125,7 +125,7 @@ namespace ValsaNex
 			}
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.MVT380_WRB)
+				if (model.Typ == MirevelDeviceTyp.Mirag_A8_04)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -133,7 +133,7 @@ namespace ValsaNex
 			}
 			foreach (MirevelDeviceModel model in _manager.Models)
 			{
-				if (model.Typ == MirevelDeviceTyp.MVT600)
+				if (model.Typ == MirevelDeviceTyp.Mirag_A8_05)
 				{
 					DeviceListItem item = new DeviceListItem(MirevelDevices.GetDesc(model.Typ), model);
 					_deviceList.Add(item);
@@ -174,9 +174,9 @@ namespace ValsaNex
 		private void buttonAddDevice_Click(object sender, RoutedEventArgs e)
 		{
 			MainWindow window = (MainWindow)Owner;
-			// The wizard starts with serial 0 and type TK103B; the list is rebuilt only when it
+			// The wizard starts with serial 0 and type A4-02; the list is rebuilt only when it
 			// reports success.
-			if (window.ShowCreateDeviceWindow(0, MirevelDeviceTyp.TK103B))
+			if (window.ShowCreateDeviceWindow(0, MirevelDeviceTyp.Mirag_A4_02))
 			{
 				BuildDeviceList();
 			}

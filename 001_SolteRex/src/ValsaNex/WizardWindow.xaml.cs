@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Navigation;
 using System.Windows.Controls;
 using SolteRex;
-using ValsaNex.Wizard;
 
 namespace ValsaNex
 {
@@ -113,10 +112,10 @@ namespace ValsaNex
 
         void Next()
         {
-            // For AC16 and AC32, Next from page 1 goes straight to page 3, so page 2 is never
+            // For AXR-01 and AX4-01, Next from page 1 goes straight to page 3, so page 2 is never
             // shown for them. The type is read from Data, so a choice made on an earlier page
             // takes effect here.
-            if (Data.DeviceTyp == MirevelDeviceTyp.AC16 || Data.DeviceTyp == MirevelDeviceTyp.AC32)
+            if (Data.DeviceTyp == MirevelDeviceTyp.Mirag_AXR_01 || Data.DeviceTyp == MirevelDeviceTyp.Mirag_AX4_01)
             {
                 if (_index == 1)
                 {
@@ -135,8 +134,8 @@ namespace ValsaNex
 
         void Prev()
         {
-            // For AC16 and AC32, Prev from page 4 returns to page 1, passing over pages 3 and 2.
-            if (Data.DeviceTyp == MirevelDeviceTyp.AC16 || Data.DeviceTyp == MirevelDeviceTyp.AC32)
+            // For AXR-01 and AX4-01, Prev from page 4 returns to page 1, passing over pages 3 and 2.
+            if (Data.DeviceTyp == MirevelDeviceTyp.Mirag_AXR_01 || Data.DeviceTyp == MirevelDeviceTyp.Mirag_AX4_01)
             {
                 if (_index == 4)
                 {
@@ -167,14 +166,14 @@ namespace ValsaNex
             model.Config.BlockRcd.Ident = Data.Ident;
 
             // 111 # Установить число разделов
-            if (Data.DeviceTyp != MirevelDeviceTyp.AC16 && Data.DeviceTyp != MirevelDeviceTyp.AC32)
+            if (Data.DeviceTyp != MirevelDeviceTyp.Mirag_AXR_01 && Data.DeviceTyp != MirevelDeviceTyp.Mirag_AX4_01)
             {
                 // Partitions are numbered from 1, so RazdelCount 3 turns on Razdels[1]..[3] and
-                // Razdels needs RazdelCount + 1 slots. AC16 and AC32 keep the model's own
+                // Razdels needs RazdelCount + 1 slots. AXR-01 and AX4-01 keep the model's own
                 // partition setup.
                 for (int i = 1; i <= Data.RazdelCount; i++)
                 {
-                    model.Config.BlockPartite.Razdels[i].Typ = MirevelPartitionTyp.On;
+                    model.Config.BlockPartite.Razdels[i].Typ = MirevelPartitionTyp.Normal;
                     model.Config.BlockPartite.Razdels[i].Parent = -1;
                 }
             }
@@ -208,13 +207,13 @@ namespace ValsaNex
             {
                 model.Config.BlockMi.Isp[i].Provider = Data.SimOps[i];
 
-                if (Data.DeviceTyp == MirevelDeviceTyp.TK103B ||
-                    Data.DeviceTyp == MirevelDeviceTyp.TK103S ||
-                    Data.DeviceTyp == MirevelDeviceTyp.TK104 ||
-                    Data.DeviceTyp == MirevelDeviceTyp.MVT340 ||
-                    Data.DeviceTyp == MirevelDeviceTyp.MVT380 ||
-                    Data.DeviceTyp == MirevelDeviceTyp.MVT380_WRB ||
-                    Data.DeviceTyp == MirevelDeviceTyp.MVT600)
+                if (Data.DeviceTyp == MirevelDeviceTyp.Mirag_A4_02 ||
+                    Data.DeviceTyp == MirevelDeviceTyp.Mirag_A4_03 ||
+                    Data.DeviceTyp == MirevelDeviceTyp.Mirag_A8_01 ||
+                    Data.DeviceTyp == MirevelDeviceTyp.Mirag_A8_03 ||
+                    Data.DeviceTyp == MirevelDeviceTyp.Mirag_A4_04 ||
+                    Data.DeviceTyp == MirevelDeviceTyp.Mirag_A8_04 ||
+                    Data.DeviceTyp == MirevelDeviceTyp.Mirag_A8_05)
                 {
                     // The first provider whose Name equals the chosen operator supplies login,
                     // password and APN. With no match, those three stay as the model set them.
@@ -256,6 +255,12 @@ namespace ValsaNex
         {
             // The model is built before AllComplete is set, so a caller that sees AllComplete true
             // also finds Data.Model filled. Cancel leaves Model null.
+            // The page shown is still loaded, so its input is copied into Data first.
+            WizardPage page = PART_frame.Content as WizardPage;
+            if (page != null)
+            {
+                page.SaveData();
+            }
             CreateDeviceModel();
             AllComplete = true;
             Close();

@@ -5,36 +5,6 @@ namespace ValsaNex {
         
         public static System.Windows.DependencyProperty ModelProperty;
         
-        internal ValsaNex.ConfigControl configControlName;
-        
-        internal System.Windows.Controls.ScrollViewer scrollViewer1;
-        
-        internal System.Windows.Controls.Expander PART_expanderGuard;
-        
-        internal ValsaNex.GuardControl PART_guardControl;
-        
-        internal System.Windows.Controls.Expander PART_expanderShls;
-        
-        internal SolteRex.ShlControl PART_shlControl;
-        
-        internal System.Windows.Controls.Expander PART_expanderVoiceMenu;
-        
-        internal ValsaNex.VoiceMenuControl PART_voiceMenuControl;
-        
-        internal System.Windows.Controls.Expander PART_expanderOuts;
-        
-        internal SolteRex.OutControl PART_outputControl;
-        
-        internal System.Windows.Controls.Expander PART_expanderNets;
-        
-        internal ValsaNex.NetsControl PART_netsControl;
-        
-        internal System.Windows.Controls.Expander PART_expanderTemp;
-        
-        internal SolteRex.TempControl PART_tempControl;
-        
-        private bool _contentLoaded;
-        
         public SolteRex.MirevelDeviceModel Model {
             get {
                 return ((SolteRex.MirevelDeviceModel)(this.GetValue(ValsaNex.ConfigControl.ModelProperty)));
@@ -123,78 +93,6 @@ namespace ValsaNex {
         
         private void configControlName_Loaded(object sender, System.Windows.RoutedEventArgs e) {
             this.PART_guardControl.Refresh();
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/ValsaNex;component/controls/config/config.control.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.configControlName = ((ValsaNex.ConfigControl)(target));
-            
-            #line 11 "..\..\..\controls\config\config.control.xaml"
-            this.configControlName.Loaded += new System.Windows.RoutedEventHandler(this.configControlName_Loaded);
-            
-            #line default
-            #line hidden
-            return;
-            case 2:
-            this.scrollViewer1 = ((System.Windows.Controls.ScrollViewer)(target));
-            return;
-            case 3:
-            this.PART_expanderGuard = ((System.Windows.Controls.Expander)(target));
-            return;
-            case 4:
-            this.PART_guardControl = ((ValsaNex.GuardControl)(target));
-            return;
-            case 5:
-            this.PART_expanderShls = ((System.Windows.Controls.Expander)(target));
-            return;
-            case 6:
-            this.PART_shlControl = ((SolteRex.ShlControl)(target));
-            return;
-            case 7:
-            this.PART_expanderVoiceMenu = ((System.Windows.Controls.Expander)(target));
-            return;
-            case 8:
-            this.PART_voiceMenuControl = ((ValsaNex.VoiceMenuControl)(target));
-            return;
-            case 9:
-            this.PART_expanderOuts = ((System.Windows.Controls.Expander)(target));
-            return;
-            case 10:
-            this.PART_outputControl = ((SolteRex.OutControl)(target));
-            return;
-            case 11:
-            this.PART_expanderNets = ((System.Windows.Controls.Expander)(target));
-            return;
-            case 12:
-            this.PART_netsControl = ((ValsaNex.NetsControl)(target));
-            return;
-            case 13:
-            this.PART_expanderTemp = ((System.Windows.Controls.Expander)(target));
-            return;
-            case 14:
-            this.PART_tempControl = ((SolteRex.TempControl)(target));
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

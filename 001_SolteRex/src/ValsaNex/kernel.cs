@@ -96,7 +96,7 @@ namespace ValsaNex
 
 						// установим только соединение, которое сбросит признак неопределенной активности
 						// таким образом процесс пинга не соберается пока ключен монитор
-						_device.Connect(MirevelDeviceTyp.Unknow, 0);
+						_device.Connect(MirevelDeviceTyp.Unknow, 0, EventInterruptThread);
 						_device.Disconnect();
 					}
 
@@ -108,7 +108,7 @@ namespace ValsaNex
 				if ((false == _device.IsConnected) && EnableMonitorReads)
 				{
 					// произошло отключение - попробуем переподключиться
-					_device.Connect(MirevelDeviceTyp.Unknow, 0);
+					_device.Connect(MirevelDeviceTyp.Unknow, 0, EventInterruptThread);
 				}
 
 				if (_device.IsConnected && !EnableMonitorReads)
@@ -137,7 +137,7 @@ namespace ValsaNex
 				if (isOk)
 				{
 					MirevelDiagBlockBase block = _model.Diag.BlockTamper;
-					isOk = _device.ReadDiag(ref block);
+					isOk = _device.ReadDiag(0, ref block, -1);
 				}
 
 				if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -147,7 +147,7 @@ namespace ValsaNex
 				if (isOk)
 				{
 					MirevelDiagBlockBase block = _model.Diag.BlockRcd;
-					isOk = _device.ReadDiag(ref block);
+					isOk = _device.ReadDiag(0, ref block, -1);
 				}
 
 				if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -157,7 +157,7 @@ namespace ValsaNex
 				if (isOk)
 				{
 					MirevelDiagBlockBase block = _model.Diag.BlockPower;
-					isOk = _device.ReadDiag(ref block);
+					isOk = _device.ReadDiag(0, ref block, -1);
 				}
 
 				if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -173,7 +173,7 @@ namespace ValsaNex
 					if (isOk)
 					{
 						MirevelDiagBlockBase block = _model.Diag.BlockShls;
-						isOk = _device.ReadDiag(ref block);
+						isOk = _device.ReadDiag(0, ref block, -1);
 					}
 
 					if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -184,7 +184,7 @@ namespace ValsaNex
 				if (isOk)
 				{
 					MirevelDiagBlockBase block = _model.Diag.BlockModem1;
-					isOk = _device.ReadDiag(ref block);
+					isOk = _device.ReadDiag(0, ref block, -1);
 				}
 
 				if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -194,7 +194,7 @@ namespace ValsaNex
 				if (isOk)
 				{
 					MirevelDiagBlockBase block = _model.Diag.BlockBalance;
-					isOk = _device.ReadDiag(ref block);
+					isOk = _device.ReadDiag(0, ref block, -1);
 				}
 
 				if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -208,7 +208,7 @@ namespace ValsaNex
 					if (isOk)
 					{
 						MirevelDiagBlockBase block = _model.Diag.BlockOutputs;
-						isOk = _device.ReadDiag(ref block);
+						isOk = _device.ReadDiag(0, ref block, -1);
 					}
 
 					if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -223,7 +223,7 @@ namespace ValsaNex
 					if (isOk)
 					{
 						MirevelDiagBlockBase block = _model.Diag.BlockTemp;				
-						isOk = _device.ReadDiag(ref block);
+						isOk = _device.ReadDiag(0, ref block, -1);
 					}
 
 					if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -233,7 +233,7 @@ namespace ValsaNex
 					if (isOk)
 					{
 						MirevelDiagBlockBase block = _model.Diag.BlockExDs18;
-						isOk = _device.ReadDiag(ref block);
+						isOk = _device.ReadDiag(0, ref block, -1);
 					}
 
 					if (ThreadState == ModuleThreadState.Suspending) continue;
@@ -249,7 +249,7 @@ namespace ValsaNex
                         if (isOk)
                         {
                               MirevelDiagBlockBase block = _model.Diag.BlockTalralia;
-                              isOk = _device.ReadDiag(ref block);
+                              isOk = _device.ReadDiag(0, ref block, -1);
                          }
 
                         if (ThreadState == ModuleThreadState.Suspending) continue;

@@ -29,28 +29,28 @@ namespace ValsaNex
 
             switch (data.DeviceTyp)
             {
-                case MirevelDeviceTyp.A4_02:
+                case MirevelDeviceTyp.Mirag_A4_02:
                     Set_A4_02();
                     break;
-                case MirevelDeviceTyp.A4_03:
+                case MirevelDeviceTyp.Mirag_A4_03:
                     Set_A4_03();
                     break;
-                case MirevelDeviceTyp.AXR_01:
+                case MirevelDeviceTyp.Mirag_AXR_01:
                     Set_AXR_01();
                     break;
-                case MirevelDeviceTyp.AX4_01:
+                case MirevelDeviceTyp.Mirag_AX4_01:
                     Set_AX4_01();
                     break;
-                case MirevelDeviceTyp.A8_01:
+                case MirevelDeviceTyp.Mirag_A8_01:
                     Set_A8_01();
                     break;
-                case MirevelDeviceTyp.A4_04:
+                case MirevelDeviceTyp.Mirag_A4_04:
                     Set_A4_04();
                     break;
-                case MirevelDeviceTyp.A8_04:
+                case MirevelDeviceTyp.Mirag_A8_04:
                     Set_A8_04();
                     break;
-                case MirevelDeviceTyp.A8_05:
+                case MirevelDeviceTyp.Mirag_A8_05:
                     Set_A8_05();
                     break;
                 default:
@@ -122,7 +122,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Transparent;
             border_a8_05.BorderBrush = Brushes.Transparent;
 
-            Data.DeviceTyp = MirevelDeviceTyp.A4_02;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_A4_02;
         }
 
         private void Set_A4_03()
@@ -137,7 +137,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Transparent;
             border_a8_05.BorderBrush = Brushes.Transparent;
 
-            Data.DeviceTyp = MirevelDeviceTyp.A4_03;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_A4_03;
         }
 
         private void Set_AXR_01()
@@ -152,7 +152,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Transparent;
             border_a8_05.BorderBrush = Brushes.Transparent;
 
-            Data.DeviceTyp = MirevelDeviceTyp.AXR_01;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_AXR_01;
         }
 
         private void Set_AX4_01()
@@ -167,7 +167,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Transparent;
             border_a8_05.BorderBrush = Brushes.Transparent;
 
-            Data.DeviceTyp = MirevelDeviceTyp.AX4_01;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_AX4_01;
         }
 
         private void Set_A8_01()
@@ -182,7 +182,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Transparent;
             border_a8_05.BorderBrush = Brushes.Transparent;
 
-            Data.DeviceTyp = MirevelDeviceTyp.A8_01;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_A8_01;
         }
 
         private void Set_A8_03()
@@ -197,7 +197,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Transparent;
             border_a8_05.BorderBrush = Brushes.Transparent;
 
-            Data.DeviceTyp = MirevelDeviceTyp.A8_03;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_A8_03;
         }
 
         private void Set_A4_04()
@@ -212,7 +212,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Transparent;
             border_a8_05.BorderBrush = Brushes.Transparent;
             
-            Data.DeviceTyp = MirevelDeviceTyp.A4_04;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_A4_04;
         }
 
         private void Set_A8_04()
@@ -227,7 +227,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Green;
             border_a8_05.BorderBrush = Brushes.Transparent;
 
-            Data.DeviceTyp = MirevelDeviceTyp.A8_04;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_A8_04;
         }
 
         private void Set_A8_05()
@@ -242,7 +242,7 @@ namespace ValsaNex
             border_a8_04.BorderBrush = Brushes.Transparent;
             border_a8_05.BorderBrush = Brushes.Green;
 
-            Data.DeviceTyp = MirevelDeviceTyp.A8_05;
+            Data.DeviceTyp = MirevelDeviceTyp.Mirag_A8_05;
         }
     }
 }

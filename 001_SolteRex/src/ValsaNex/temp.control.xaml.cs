@@ -57,7 +57,7 @@ namespace ValsaNex
                     // --------------
                     // correct
 
-                    CommonBlockOutputs blockOut = model.Config.BlockOutputs;
+                    DeviceBlockOutputs blockOut = model.Config.BlockOutputs;
                     // When the output block is absent the column is left as it is, hidden or shown
                     // by the previous model.
                     if (blockOut != null)

@@ -1,6 +1,6 @@
 using SolteRex;
 
-namespace ValsaNex.Wizard
+namespace ValsaNex
 {
     /// <summary>
     /// Shared answers of the wizard; pages write into it, and CreateDeviceModel reads it on Finish.
@@ -26,7 +26,7 @@ namespace ValsaNex.Wizard
 
         public WizardData()
         {
-            DeviceTyp = MirevelDeviceTyp.TK103B;
+            DeviceTyp = MirevelDeviceTyp.Mirag_A4_02;
             Serial = 0;
             IsDetectedDevice = false;
             RazdelCount = 1;

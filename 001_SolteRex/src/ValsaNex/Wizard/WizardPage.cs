@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace ValsaNex.Wizard
+namespace ValsaNex
 {
     /// <summary>
     /// Base for every wizard page; SetData is called after each navigation with the shared
@@ -10,5 +10,13 @@ namespace ValsaNex.Wizard
     {
         public WizardData Data;
         public abstract void SetData(WizardData data);
+
+        /// <summary>
+        /// Copies into Data what the page still holds only in its controls. Finish calls it on the
+        /// page shown, since the model is built while that page is still loaded.
+        /// </summary>
+        public virtual void SaveData()
+        {
+        }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace ValsaNex.Wizard
+namespace ValsaNex
 {
     [Serializable]
     public class WizardPageDesc

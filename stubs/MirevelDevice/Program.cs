@@ -1,0 +1,81 @@
+// Stand-in for a Mirevel panel: the panel is a device, not rebuilt. This is its command line.
+using System;
+using System.Threading;
+using SolteRex;
+
+
+namespace MirevelDevice
+{
+	/// <summary>
+	/// MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111]
+	/// Listens on 127.0.0.1 until Ctrl+C.
+	/// </summary>
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			int port = MirevelDeviceStub.PORT_DEFAULT;
+			MirevelDeviceTyp typ = MirevelDeviceTyp.Mirag_A4_02;
+			uint serial = 1;
+			MirevelDeviceVersion version = new MirevelDeviceVersion(1, 0, 0, 0, 0, 0, 0);
+			string pass = MirevelDeviceStub.PASS_DEFAULT;
+
+			try
+			{
+				for (int i = 0; i < args.Length; i++)
+				{
+					string value = i + 1 < args.Length ? args[i + 1] : "";
+					switch (args[i])
+					{
+					case "--port": port = int.Parse(value); i++; break;
+					case "--typ": typ = (MirevelDeviceTyp)Enum.Parse(typeof(MirevelDeviceTyp), value, true); i++; break;
+					case "--serial": serial = uint.Parse(value); i++; break;
+					case "--ver": version = ParseVersion(value); i++; break;
+					case "--pass": pass = value; i++; break;
+					default: throw new ArgumentException(args[i]);
+					}
+				}
+			}
+			catch (Exception exc)
+			{
+				Console.Error.WriteLine("Неверный аргумент: " + exc.Message);
+				Console.Error.WriteLine("MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111]");
+				return 1;
+			}
+
+			SLibX.DelTraceMod = (level, mod, text) => Console.WriteLine("{0} {1}: {2}", level, mod, text);
+
+			MirevelDeviceStub device = new MirevelDeviceStub(typ, serial, version, pass);
+			device.Start(port);
+			Console.WriteLine("Прибор {0} ({1}), S/N {2}, версия {3}: 127.0.0.1:{4}, Ctrl+C - выход",
+				MirevelDevices.GetDesc(typ), typ, serial, version.ToStringCompact(false), device.Port);
+
+			ManualResetEvent stop = new ManualResetEvent(false);
+			Console.CancelKeyPress += (sender, e) =>
+			{
+				e.Cancel = true;
+				stop.Set();
+			};
+			stop.WaitOne();
+
+			device.Stop();
+			return 0;
+		}
+
+
+		/// <summary>
+		/// "hi.lo" or "hi.lo.lit", the letter a number or a lower-case letter (2.5.b).
+		/// </summary>
+		private static MirevelDeviceVersion ParseVersion(string text)
+		{
+			string[] parts = text.Split('.');
+			byte lit = 0;
+			if (parts.Length > 2)
+			{
+				lit = char.IsDigit(parts[2][0]) ? byte.Parse(parts[2]) : (byte)parts[2][0];
+			}
+
+			return new MirevelDeviceVersion(byte.Parse(parts[0]), byte.Parse(parts[1]), lit, 0, 0, 0, 0);
+		}
+	}
+}
