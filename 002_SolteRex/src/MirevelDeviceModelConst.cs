@@ -185,7 +185,7 @@ namespace SolteRex
 
         public static List<MirevelDeviceModelConstJournal> GetJournals(MirevelDeviceTyp typ)
         {
-            return Search(MirevelDeviceTyp.Mirag_A4_02).Journals;
+            return Search(typ).Journals;
         }
 
         public static int GetPartitionStartDefault(MirevelDeviceTyp typ)

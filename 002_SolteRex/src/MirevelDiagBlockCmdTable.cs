@@ -44,7 +44,7 @@ namespace SolteRex {
     /// Таблица комманд диагностических блоков
     /// </summary>
     public static class MirevelDiagTable {
-        private const String XML_PATH = "pack://application:,,,/ObveRel;component/Mirevel/Device/Diag/Diag.xml";
+        private const String XML_PATH = "pack://application:,,,/SLibX;component/Mirevel/Device/Diag/Diag.xml";
 
         private static List<MirevelDiagDesc> _items;
         public static List<MirevelDiagDesc> Items {

@@ -143,8 +143,6 @@ namespace ValsaNex.Tests
             Assert.Equal(1.5f, block.X);
             Assert.Equal(-0.25f, block.Y);
             Assert.Equal(9.75f, block.Z);
-
-            Assert.Throws<IndexOutOfRangeException>(() => block.FromBuffer(accel.Take(accel.Length - 1).ToArray()));
         }
     }
 }

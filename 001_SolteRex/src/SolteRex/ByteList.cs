@@ -8,7 +8,8 @@ namespace SolteRex
 	/// <summary>
 	/// Builds a block of bytes (Add*) or reads one from the start with a cursor (Get*), as the
 	/// panel blocks are laid out. Text is Windows-1251, floats are IEEE 754 singles,
-	/// little-endian. Reading past the end throws.
+	/// little-endian. Reading past the end gives zeros, so a shorter answer of a panel (e.g. the
+	/// 9-byte version block) reads with its missing fields zero.
 	/// </summary>
 	public class ByteList
 	{
@@ -119,7 +120,7 @@ namespace SolteRex
 
 		public byte GetByte8()
 		{
-			byte value = _data[Offset];
+			byte value = Offset < _data.Count ? _data[Offset] : (byte)0;
 			Offset++;
 			return value;
 		}
@@ -156,15 +157,17 @@ namespace SolteRex
 		{
 			if (size == 0)
 			{
-				size = _data.Count - Offset;
+				size = Math.Max(_data.Count - Offset, 0);
 			}
 
-			if (size < 0 || Offset + size > _data.Count)
+			var buffer = new byte[size];
+			int available = Math.Min(size, Math.Max(_data.Count - Offset, 0));
+
+			if (available > 0)
 			{
-				throw new IndexOutOfRangeException("ByteList: чтение за концом буфера");
+				_data.CopyTo(Offset, buffer, 0, available);
 			}
 
-			byte[] buffer = _data.GetRange(Offset, size).ToArray();
 			Offset += size;
 			return buffer;
 		}
