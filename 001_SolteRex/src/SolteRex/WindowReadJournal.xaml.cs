@@ -73,6 +73,11 @@ namespace SolteRex
 
         public MirevelDeviceModelConstJournal Journal { get { return _journal; } set { _journal = value; } }
 
+        /// <summary>
+        /// File the read events are also written to (Journal.JournalFile); empty writes no file.
+        /// </summary>
+        public string JournalFile { get; set; }
+
         #endregion
 
         #region Window
@@ -95,6 +100,7 @@ namespace SolteRex
             // 65535 is the event limit used whenever "all" is chosen or no usable count is given.
             _maxEvents = 65535;
             _rs485Adr = rs485Adr;
+            JournalFile = "";
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -250,6 +256,7 @@ namespace SolteRex
             if (_oper == JournalBaseOperation.Read)
             {
                 journal.JournalMaxEvents = _maxEvents;
+                journal.JournalFile = JournalFile;
                 if (!journal.JournalWriterOpen())
                 {
                     isOk = false;

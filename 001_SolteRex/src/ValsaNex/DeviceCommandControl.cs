@@ -11,7 +11,15 @@ namespace ValsaNex
 		WriteSbin,
 		ResetConfig,
         CmdGuardOn,
-        CmdGuardOff
+        CmdGuardOff,
+        WriteLinkPass,
+        WriteSn,
+        SyncTime,
+        KeysSecret,
+        KtsVibroTest,
+        ReadSibAnalogIn,
+        AkbHoursGet,
+        AkbHoursSet
 	}
 
 	public delegate void DeviceCommandControlHandler(DeviceCommandControlOperation oper, object data);
