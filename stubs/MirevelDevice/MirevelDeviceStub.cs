@@ -17,7 +17,7 @@ namespace MirevelDevice
 	/// version, remote restart, guard, relays, battery hours and charge, the token secret and raw
 	/// memory. Each connection is served by a thread of its own.
 	/// </summary>
-	public class MirevelDeviceStub
+	public partial class MirevelDeviceStub
 	{
 		public const int PORT_DEFAULT = 6101;			// ChannelTcp default
 		public const string PASS_DEFAULT = "11111";		// MirevelDeviceConnect default
@@ -113,14 +113,12 @@ namespace MirevelDevice
 
 		public void Stop()
 		{
-			if (_listener == null)
+			if (_listener != null)
 			{
-				return;
+				_listener.Stop();
+				_acceptThread.Join(1000);
+				_listener = null;
 			}
-
-			_listener.Stop();
-			_acceptThread.Join(1000);
-			_listener = null;
 
 			Session[] sessions;
 			lock (_lock)
@@ -154,26 +152,7 @@ namespace MirevelDevice
 			{
 				for (; ; )
 				{
-					Socket socket = _listener.AcceptSocket();
-
-					Session session = new Session();
-					session.Link = new PanelLink(socket);
-					session.Link.Open();
-					session.Proto = new ProtoMsrv();
-					session.Proto.Channel = session.Link;
-					session.Proto.Server = true;
-					session.Proto.LocalId = Serial;
-					session.Proto.Pass = Pass;
-					session.Proto.IsDumpSupressed = true;
-					session.Thread = new Thread(() => Serve(session));
-					session.Thread.IsBackground = true;
-
-					lock (_lock)
-					{
-						_sessions.Add(session);
-					}
-
-					session.Thread.Start();
+					StartSession(_listener.AcceptSocket());
 				}
 			}
 			catch (SocketException)
@@ -525,7 +504,7 @@ namespace MirevelDevice
 				return WriteMem(request);
 
 			default:
-				return MsrvCommandResult.CmdUnknow;
+				return ExecuteConfig(code, request, ref answer);
 			}
 		}
 
@@ -547,7 +526,8 @@ namespace MirevelDevice
 
 
 		/// <summary>
-		/// The layout MirevelDeviceVersion.FromBuffer reads; a type code beyond one byte goes back
+		/// The layout MirevelDeviceVersion.FromBuffer reads, with the reserve that makes it the
+		/// Version block (DeviceBlockVersion takes 64 bytes); a type code beyond one byte goes back
 		/// to the revision byte that FromBuffer folds into it.
 		/// </summary>
 		private byte[] VersionToBuffer()
@@ -566,6 +546,7 @@ namespace MirevelDevice
 			list.AddByte8(hwRev);
 			list.AddByte8(swRev);
 			list.AddByte8(Version.ProcRev);
+			list.AddBuffer(new byte[DeviceBlockBaseTable.GetSize(DeviceBlockBaseTyp.Version) - list.Buffer.Length]);
 			return list.Buffer;
 		}
 

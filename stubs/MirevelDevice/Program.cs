@@ -7,8 +7,8 @@ using SolteRex;
 namespace MirevelDevice
 {
 	/// <summary>
-	/// MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111]
-	/// Listens on 127.0.0.1 until Ctrl+C.
+	/// MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111] [--call host:port]
+	/// Listens on 127.0.0.1 until Ctrl+C; with --call it also calls in to host:port as over GPRS.
 	/// </summary>
 	public static class Program
 	{
@@ -19,6 +19,8 @@ namespace MirevelDevice
 			uint serial = 1;
 			MirevelDeviceVersion version = new MirevelDeviceVersion(1, 0, 0, 0, 0, 0, 0);
 			string pass = MirevelDeviceStub.PASS_DEFAULT;
+			string callHost = null;
+			int callPort = 0;
 
 			try
 			{
@@ -32,6 +34,7 @@ namespace MirevelDevice
 					case "--serial": serial = uint.Parse(value); i++; break;
 					case "--ver": version = ParseVersion(value); i++; break;
 					case "--pass": pass = value; i++; break;
+					case "--call": callHost = value.Split(':')[0]; callPort = int.Parse(value.Split(':')[1]); i++; break;
 					default: throw new ArgumentException(args[i]);
 					}
 				}
@@ -39,7 +42,7 @@ namespace MirevelDevice
 			catch (Exception exc)
 			{
 				Console.Error.WriteLine("Неверный аргумент: " + exc.Message);
-				Console.Error.WriteLine("MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111]");
+				Console.Error.WriteLine("MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111] [--call host:port]");
 				return 1;
 			}
 
@@ -49,6 +52,18 @@ namespace MirevelDevice
 			device.Start(port);
 			Console.WriteLine("Прибор {0} ({1}), S/N {2}, версия {3}: 127.0.0.1:{4}, Ctrl+C - выход",
 				MirevelDevices.GetDesc(typ), typ, serial, version.ToStringCompact(false), device.Port);
+			if (callHost != null)
+			{
+				try
+				{
+					device.ConnectTo(callHost, callPort);
+					Console.WriteLine("Вызов {0}:{1}", callHost, callPort);
+				}
+				catch (System.Net.Sockets.SocketException exc)
+				{
+					Console.Error.WriteLine("Нет связи с {0}:{1}: {2}", callHost, callPort, exc.Message);
+				}
+			}
 
 			ManualResetEvent stop = new ManualResetEvent(false);
 			Console.CancelKeyPress += (sender, e) =>

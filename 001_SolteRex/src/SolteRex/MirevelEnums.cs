@@ -211,11 +211,12 @@ namespace SolteRex
 
     // ----------------------------------------------------------------------
     /// <summary>
-    /// Target byte of the version request (MsrvCmdReadVersion).
+    /// Target byte of the version request (MsrvCmdReadVersion): the panel itself is 1, the
+    /// byte MsrvCmdReadConfig sends with the same command to read the Version block.
     /// </summary>
     public enum MsrvReadTarget
     {
-        Main    = 0
+        Main    = 1
     }
 
     // ----------------------------------------------------------------------
