@@ -134,12 +134,13 @@ namespace ValsaNex
 
         void Prev()
         {
-            // For AXR-01 and AX4-01, Prev from page 4 returns to page 1, passing over pages 3 and 2.
+            // For AXR-01 and AX4-01, Prev from page 3 returns to page 1, passing over page 2, which
+            // Next skipped.
             if (Data.DeviceTyp == MirevelDeviceTyp.Mirag_AXR_01 || Data.DeviceTyp == MirevelDeviceTyp.Mirag_AX4_01)
             {
-                if (_index == 4)
+                if (_index == 3)
                 {
-                    SetIndex(_index - 3);
+                    SetIndex(_index - 2);
                 }
                 else
                 {
