@@ -566,7 +566,7 @@ namespace SolteRex
                             _packetNum = _packetNumMax + 1;
 
                         _packetSize = buf.GetByte16(Endianess.Little);
-                        return result;
+                        return SbinResult.BlockOk;
                     }//запрошен следующий пакет (1 байт)
                     else if (buf.Count == 1)
                     {

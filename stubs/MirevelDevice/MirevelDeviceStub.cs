@@ -17,7 +17,7 @@ namespace MirevelDevice
 	/// version, remote restart, guard, relays, battery hours and charge, the token secret and raw
 	/// memory. Each connection is served by a thread of its own.
 	/// </summary>
-	public class MirevelDeviceStub
+	public partial class MirevelDeviceStub
 	{
 		public const int PORT_DEFAULT = 6101;			// ChannelTcp default
 		public const string PASS_DEFAULT = "11111";		// MirevelDeviceConnect default
@@ -359,6 +359,10 @@ namespace MirevelDevice
 				answer = null;
 				break;
 
+			case MsrvSubpacket.Mftp:
+				answer = OnMftp(packet.Data);
+				break;
+
 			case MsrvSubpacket.Command:
 				answer = OnCommand(session, packet.Data);
 				if (answer == null)
@@ -429,6 +433,10 @@ namespace MirevelDevice
 				lock (_lock)
 				{
 					result = Execute(session, (MsrvCommandCode)code, request, ref answer);
+					if (result == MsrvCommandResult.Ok)
+					{
+						LogCommand((MsrvCommandCode)code, request);
+					}
 				}
 			}
 
@@ -439,6 +447,11 @@ namespace MirevelDevice
 				list.AddByte8(127);
 			}
 			list.AddByte8(code);
+			if (code == (int)MsrvCommandCode.MSRV_SERVICE && request.Length > 0)
+			{
+				// A service answer repeats the service code before the result
+				list.AddByte8(request[0]);
+			}
 			list.AddByte8((byte)result);
 			if (result == MsrvCommandResult.Ok && answer != null)
 			{
@@ -511,6 +524,27 @@ namespace MirevelDevice
 
 				Rele[request[0]] = code == MsrvCommandCode.MSRV_RELE_ACTIVATION;
 				return MsrvCommandResult.Ok;
+
+			case MsrvCommandCode.MSRV_CMD_DIAG:
+				return Diag(request, ref answer);
+
+			case MsrvCommandCode.MSRV_SERVICE:
+				return Service(request, ref answer);
+
+			case MsrvCommandCode.MSRV_SEARCH_DS1820:
+				return SearchDs1820(request, ref answer);
+
+			case MsrvCommandCode.MSRV_MANAGE_RSENSORS:
+				return ManageRadioSensors(request, ref answer);
+
+			case MsrvCommandCode.MSRV_BANK_RECORD_READ_ADDR:
+				return BankReadAddr(request, ref answer);
+
+			case MsrvCommandCode.MSRV_BANK_RECORD_READ_DATA:
+				return BankReadData(request, ref answer);
+
+			case MsrvCommandCode.MSRV_BANK_RECORD_ERASE:
+				return BankErase(request);
 
 			case MsrvCommandCode.MSRV_POWER_CHARGE_BAT:
 				return PowerChargeBat(request, ref answer);

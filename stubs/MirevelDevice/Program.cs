@@ -1,5 +1,7 @@
 // Stand-in for a Mirevel panel: the panel is a device, not rebuilt. This is its command line.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 using SolteRex;
 
@@ -8,7 +10,9 @@ namespace MirevelDevice
 {
 	/// <summary>
 	/// MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111]
-	/// Listens on 127.0.0.1 until Ctrl+C.
+	/// [--ds ROMID[=t]]... [--radio class:info]... [--key ROMID]
+	/// Listens on 127.0.0.1 until Ctrl+C. ROMID: 16 hex digits, family first; --ds adds a 1-Wire
+	/// temperature sensor, --radio a radio detector in range, --key touches a key to the reader.
 	/// </summary>
 	public static class Program
 	{
@@ -19,6 +23,9 @@ namespace MirevelDevice
 			uint serial = 1;
 			MirevelDeviceVersion version = new MirevelDeviceVersion(1, 0, 0, 0, 0, 0, 0);
 			string pass = MirevelDeviceStub.PASS_DEFAULT;
+			List<MirevelDeviceStub.TempSensor> ds = new List<MirevelDeviceStub.TempSensor>();
+			List<MirevelDeviceStub.RadioSensor> radio = new List<MirevelDeviceStub.RadioSensor>();
+			DallasRomId key = null;
 
 			try
 			{
@@ -32,6 +39,9 @@ namespace MirevelDevice
 					case "--serial": serial = uint.Parse(value); i++; break;
 					case "--ver": version = ParseVersion(value); i++; break;
 					case "--pass": pass = value; i++; break;
+					case "--ds": ds.Add(ParseTempSensor(value)); i++; break;
+					case "--radio": radio.Add(ParseRadioSensor(value)); i++; break;
+					case "--key": key = ParseRomId(value); i++; break;
 					default: throw new ArgumentException(args[i]);
 					}
 				}
@@ -39,13 +49,19 @@ namespace MirevelDevice
 			catch (Exception exc)
 			{
 				Console.Error.WriteLine("Неверный аргумент: " + exc.Message);
-				Console.Error.WriteLine("MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111]");
+				Console.Error.WriteLine("MirevelDevice.exe [--port 6101] [--typ Mirag_A4_02|54] [--serial 1] [--ver 1.0[.b]] [--pass 11111] [--ds ROMID[=t]]... [--radio class:info]... [--key ROMID]");
 				return 1;
 			}
 
 			SLibX.DelTraceMod = (level, mod, text) => Console.WriteLine("{0} {1}: {2}", level, mod, text);
 
 			MirevelDeviceStub device = new MirevelDeviceStub(typ, serial, version, pass);
+			device.TempSensors.AddRange(ds);
+			device.RadioSensors.AddRange(radio);
+			if (key != null)
+			{
+				device.TouchKey(key);
+			}
 			device.Start(port);
 			Console.WriteLine("Прибор {0} ({1}), S/N {2}, версия {3}: 127.0.0.1:{4}, Ctrl+C - выход",
 				MirevelDevices.GetDesc(typ), typ, serial, version.ToStringCompact(false), device.Port);
@@ -76,6 +92,46 @@ namespace MirevelDevice
 			}
 
 			return new MirevelDeviceVersion(byte.Parse(parts[0]), byte.Parse(parts[1]), lit, 0, 0, 0, 0);
+		}
+
+
+		/// <summary>
+		/// 16 hex digits, the bytes in the order the panel holds them (family first).
+		/// </summary>
+		private static DallasRomId ParseRomId(string text)
+		{
+			if (text.Length != 16)
+			{
+				throw new ArgumentException(text);
+			}
+
+			return new DallasRomId(DallasRomId.TextToKey(text, 3));
+		}
+
+
+		/// <summary>
+		/// "ROMID" or "ROMID=temperature" (invariant decimal point).
+		/// </summary>
+		private static MirevelDeviceStub.TempSensor ParseTempSensor(string text)
+		{
+			string[] parts = text.Split('=');
+			MirevelDeviceStub.TempSensor sensor = new MirevelDeviceStub.TempSensor();
+			sensor.Rom = ParseRomId(parts[0]);
+			sensor.Value = parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0;
+			return sensor;
+		}
+
+
+		/// <summary>
+		/// "class:info", two bytes (49:48 is a KTS detector).
+		/// </summary>
+		private static MirevelDeviceStub.RadioSensor ParseRadioSensor(string text)
+		{
+			string[] parts = text.Split(':');
+			MirevelDeviceStub.RadioSensor sensor = new MirevelDeviceStub.RadioSensor();
+			sensor.Clver = byte.Parse(parts[0]);
+			sensor.Info = byte.Parse(parts[1]);
+			return sensor;
 		}
 	}
 }

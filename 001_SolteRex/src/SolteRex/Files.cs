@@ -50,9 +50,20 @@ namespace SolteRex
 		}
 
 
+		/// <summary>
+		/// The file's bytes, or null when it can't be read (Sbin.DecodeFile then reports
+		/// ErrOpenFile).
+		/// </summary>
 		public static byte[] Read(string path)
 		{
-			return File.ReadAllBytes(path);
+			try
+			{
+				return File.ReadAllBytes(path);
+			}
+			catch (Exception)
+			{
+				return null;
+			}
 		}
 
 

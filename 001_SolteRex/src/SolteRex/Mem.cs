@@ -60,11 +60,12 @@ namespace SolteRex
 
 
 		/// <summary>
-		/// Copies size bytes of src from srcIndex into dst at dstIndex.
+		/// Copies size bytes of src from srcIndex into dst at dstIndex; where src ends first, only
+		/// the bytes it has (the last packet of Sbin.GetBlock, the rest of it stays zero).
 		/// </summary>
 		public static void Copy(byte[] dst, int dstIndex, byte[] src, int srcIndex, int size)
 		{
-			Array.Copy(src, srcIndex, dst, dstIndex, size);
+			Array.Copy(src, srcIndex, dst, dstIndex, Math.Max(0, Math.Min(size, src.Length - srcIndex)));
 		}
 
 
