@@ -338,6 +338,10 @@ namespace MirevelDevice
 				answer = null;
 				break;
 
+			case MsrvSubpacket.Mftp:
+				answer = OnMftp(packet.Data);
+				break;
+
 			case MsrvSubpacket.Command:
 				answer = OnCommand(session, packet.Data);
 				if (answer == null)
@@ -408,6 +412,10 @@ namespace MirevelDevice
 				lock (_lock)
 				{
 					result = Execute(session, (MsrvCommandCode)code, request, ref answer);
+					if (result == MsrvCommandResult.Ok)
+					{
+						LogCommand((MsrvCommandCode)code, request);
+					}
 				}
 			}
 
@@ -418,6 +426,11 @@ namespace MirevelDevice
 				list.AddByte8(127);
 			}
 			list.AddByte8(code);
+			if (code == (int)MsrvCommandCode.MSRV_SERVICE && request.Length > 0)
+			{
+				// A service answer repeats the service code before the result
+				list.AddByte8(request[0]);
+			}
 			list.AddByte8((byte)result);
 			if (result == MsrvCommandResult.Ok && answer != null)
 			{
@@ -490,6 +503,27 @@ namespace MirevelDevice
 
 				Rele[request[0]] = code == MsrvCommandCode.MSRV_RELE_ACTIVATION;
 				return MsrvCommandResult.Ok;
+
+			case MsrvCommandCode.MSRV_CMD_DIAG:
+				return Diag(request, ref answer);
+
+			case MsrvCommandCode.MSRV_SERVICE:
+				return Service(request, ref answer);
+
+			case MsrvCommandCode.MSRV_SEARCH_DS1820:
+				return SearchDs1820(request, ref answer);
+
+			case MsrvCommandCode.MSRV_MANAGE_RSENSORS:
+				return ManageRadioSensors(request, ref answer);
+
+			case MsrvCommandCode.MSRV_BANK_RECORD_READ_ADDR:
+				return BankReadAddr(request, ref answer);
+
+			case MsrvCommandCode.MSRV_BANK_RECORD_READ_DATA:
+				return BankReadData(request, ref answer);
+
+			case MsrvCommandCode.MSRV_BANK_RECORD_ERASE:
+				return BankErase(request);
 
 			case MsrvCommandCode.MSRV_POWER_CHARGE_BAT:
 				return PowerChargeBat(request, ref answer);
