@@ -262,7 +262,7 @@ namespace MirevelDevice
 				return SbinReply(SbinResult.DeviceWrong);
 			}
 
-			if (header.SoftSize <= 0 || header.SoftSize > _mem[MirevelMemType.Flash].Length)
+			if (header.SoftSize <= 0 || header.SoftSize > FLASH_SIZE)
 			{
 				return SbinReply(SbinResult.SbinWrongSize);
 			}

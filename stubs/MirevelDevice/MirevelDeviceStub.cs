@@ -14,8 +14,7 @@ namespace MirevelDevice
 	/// <summary>
 	/// A panel of one type and serial on a TCP port. It takes the authorisation and the time
 	/// synchronisation as ProtoMsrv.OnOpen sends them, and the commands of MirevelDeviceConnect:
-	/// version, remote restart, guard, relays, battery hours and charge, the token secret and raw
-	/// memory. Each connection is served by a thread of its own.
+	/// version, remote restart, guard and relays. Each connection is served by a thread of its own.
 	/// </summary>
 	public partial class MirevelDeviceStub
 	{
@@ -23,18 +22,14 @@ namespace MirevelDevice
 		public const string PASS_DEFAULT = "11111";		// MirevelDeviceConnect default
 		public const int RAZDEL_COUNT = 8;
 		public const int RELE_COUNT = 8;
-
-		private const int MEM_HEADER_SIZE = 7;			// type, address, size (MsrvCmdReadMem)
-		private const int SECRET_SIZE = 8;
+		public const int FLASH_SIZE = 0x10000;			// the largest firmware image it takes
 
 		private readonly object _lock = new object();
 		private readonly List<Session> _sessions = new List<Session>();
 		private TcpListener _listener;
 		private Thread _acceptThread;
 
-		private readonly Dictionary<MirevelMemType, byte[]> _mem = new Dictionary<MirevelMemType, byte[]>();
 		private TimeSpan _clockOffset;
-		private bool _isSecretStarted;
 
 
 		public MirevelDeviceTyp Typ { get; private set; }
@@ -54,13 +49,7 @@ namespace MirevelDevice
 
 		public bool[] Rele { get; private set; }
 
-		public bool Charge { get; private set; }
-
-		public int BatteryHours { get; private set; }
-
 		public int RestartCount { get; private set; }
-
-		public byte[] TokenSecret { get; private set; }
 
 		/// <summary>
 		/// The panel's clock: set by every time synchronisation.
@@ -87,12 +76,6 @@ namespace MirevelDevice
 
 			Guard = new bool[RAZDEL_COUNT];
 			Rele = new bool[RELE_COUNT];
-			TokenSecret = new byte[SECRET_SIZE];
-
-			// Erased flash and EEPROM read 0xFF, RAM reads zero
-			_mem[MirevelMemType.Flash] = Mem.Set(0x10000, 0xFF);
-			_mem[MirevelMemType.Eeprom] = Mem.Set(0x1000, 0xFF);
-			_mem[MirevelMemType.Sram] = new byte[0x2000];
 		}
 
 
@@ -525,18 +508,6 @@ namespace MirevelDevice
 			case MsrvCommandCode.MSRV_BANK_RECORD_ERASE:
 				return BankErase(request);
 
-			case MsrvCommandCode.MSRV_POWER_CHARGE_BAT:
-				return PowerChargeBat(request, ref answer);
-
-			case MsrvCommandCode.MSRV_WRITE_TOKEN_SECRET:
-				return WriteTokenSecret(request);
-
-			case MsrvCommandCode.MSRV_READ_MEM:
-				return ReadMem(request, ref answer);
-
-			case MsrvCommandCode.MSRV_WRITE_MEM:
-				return WriteMem(request);
-
 			default:
 				return ExecuteConfig(code, request, ref answer);
 			}
@@ -582,155 +553,6 @@ namespace MirevelDevice
 			list.AddByte8(Version.ProcRev);
 			list.AddBuffer(new byte[DeviceBlockBaseTable.GetSize(DeviceBlockBaseTyp.Version) - list.Buffer.Length]);
 			return list.Buffer;
-		}
-
-
-		/// <summary>
-		/// [operation] or, to set the hours, [operation, hours LE32]; getting the hours answers
-		/// them as LE32.
-		/// </summary>
-		private MsrvCommandResult PowerChargeBat(byte[] request, ref byte[] answer)
-		{
-			if (request.Length < 1)
-			{
-				return MsrvCommandResult.DataSmaller;
-			}
-
-			byte operation = request[0];
-			MsrvCommandResult result = CheckSize(request, operation == MsrvPowerChargeBat.BAT_HOURS_SET ? 5 : 1);
-			if (result != MsrvCommandResult.Ok)
-			{
-				return result;
-			}
-
-			switch (operation)
-			{
-			case MsrvPowerChargeBat.CHARGE_OFF:
-			case MsrvPowerChargeBat.CHARGE_ON:
-				Charge = operation == MsrvPowerChargeBat.CHARGE_ON;
-				return MsrvCommandResult.Ok;
-
-			case MsrvPowerChargeBat.BAT_HOURS_GET:
-				answer = new byte[4];
-				Mem.PutByte32(answer, 0, (uint)BatteryHours, Endianess.Little);
-				return MsrvCommandResult.Ok;
-
-			case MsrvPowerChargeBat.BAT_HOURS_SET:
-				BatteryHours = (int)Mem.GetByte32(request, 1, Endianess.Little);
-				return MsrvCommandResult.Ok;
-
-			default:
-				return MsrvCommandResult.UnknowParam;
-			}
-		}
-
-
-		/// <summary>
-		/// [stage, secret 8 bytes]: stage 1 prepares the write, stage 2 writes the secret.
-		/// </summary>
-		private MsrvCommandResult WriteTokenSecret(byte[] request)
-		{
-			MsrvCommandResult result = CheckSize(request, 1 + SECRET_SIZE);
-			if (result != MsrvCommandResult.Ok)
-			{
-				return result;
-			}
-
-			switch (request[0])
-			{
-			case 1:
-				_isSecretStarted = true;
-				return MsrvCommandResult.Ok;
-
-			case 2:
-				if (_isSecretStarted == false)
-				{
-					return MsrvCommandResult.Error;
-				}
-
-				TokenSecret = Mem.Clone(request, 1, SECRET_SIZE);
-				_isSecretStarted = false;
-				return MsrvCommandResult.Ok;
-
-			default:
-				return MsrvCommandResult.UnknowParam;
-			}
-		}
-
-
-		/// <summary>
-		/// [type, address LE32, size LE16]; the answer repeats them and adds the bytes, or for the
-		/// address ADDR_GET_MEM_INFO the memory size LE32.
-		/// </summary>
-		private MsrvCommandResult ReadMem(byte[] request, ref byte[] answer)
-		{
-			MsrvCommandResult result = CheckSize(request, MEM_HEADER_SIZE);
-			if (result != MsrvCommandResult.Ok)
-			{
-				return result;
-			}
-
-			byte[] mem;
-			if (_mem.TryGetValue((MirevelMemType)request[0], out mem) == false)
-			{
-				return MsrvCommandResult.TypMemNotSupport;
-			}
-
-			uint addr = Mem.GetByte32(request, 1, Endianess.Little);
-			ushort size = Mem.GetByte16(request, 5, Endianess.Little);
-
-			byte[] data;
-			if (addr == MsrvCmdReadMem.ADDR_GET_MEM_INFO)
-			{
-				data = new byte[4];
-				Mem.PutByte32(data, 0, (uint)mem.Length, Endianess.Little);
-			}
-			else if ((long)addr + size > mem.Length)
-			{
-				return MsrvCommandResult.DataWrong;
-			}
-			else
-			{
-				data = Mem.Clone(mem, (int)addr, size);
-			}
-
-			answer = Mem.Concat(request, data);
-			return MsrvCommandResult.Ok;
-		}
-
-
-		/// <summary>
-		/// [type, address LE32, size LE16, bytes].
-		/// </summary>
-		private MsrvCommandResult WriteMem(byte[] request)
-		{
-			if (request.Length < MEM_HEADER_SIZE)
-			{
-				return MsrvCommandResult.DataSmaller;
-			}
-
-			byte[] mem;
-			if (_mem.TryGetValue((MirevelMemType)request[0], out mem) == false)
-			{
-				return MsrvCommandResult.TypMemNotSupport;
-			}
-
-			uint addr = Mem.GetByte32(request, 1, Endianess.Little);
-			ushort size = Mem.GetByte16(request, 5, Endianess.Little);
-
-			MsrvCommandResult result = CheckSize(request, MEM_HEADER_SIZE + size);
-			if (result != MsrvCommandResult.Ok)
-			{
-				return result;
-			}
-
-			if ((long)addr + size > mem.Length)
-			{
-				return MsrvCommandResult.DataWrong;
-			}
-
-			Mem.Copy(mem, (int)addr, request, MEM_HEADER_SIZE, size);
-			return MsrvCommandResult.Ok;
 		}
 
 

@@ -122,62 +122,12 @@ namespace ValsaNex.Tests
         }
 
         [Fact]
-        public void SetTimeSetsThePanelClock()
+        public void ConnectSetsThePanelClock()
         {
-            MirevelDeviceConnect device = Connect();
             _panel.SetClock(DateTime.Now.AddDays(-3));
+            MirevelDeviceConnect device = Connect();
 
-            Assert.True(device.SetTime(), device.LastError.Message);
             Assert.InRange((_panel.Now - DateTime.Now).TotalSeconds, -3, 3);
-
-            device.Disconnect();
-        }
-
-        [Fact]
-        public void BatteryHoursSetThenGetGivesTheHours()
-        {
-            MirevelDeviceConnect device = Connect();
-
-            Assert.True(device.BatteryHoursSet(0, 1234), device.LastError.Message);
-            int hours = 0;
-            Assert.True(device.BatteryHoursGet(0, ref hours), device.LastError.Message);
-            Assert.Equal(1234, hours);
-            Assert.Equal(1234, _panel.BatteryHours);
-
-            device.Disconnect();
-        }
-
-        [Fact]
-        public void KeysSecretWriteNeedsItsFirstStage()
-        {
-            MirevelDeviceConnect device = Connect();
-            byte[] secret = { 1, 2, 3, 4, 5, 6, 7, 8 };
-
-            Assert.False(device.KeysSecretWrite(0, 2, secret));
-            Assert.Equal(MsrvCommand.GetText(MsrvCommandResult.Error), device.LastError.Message);
-
-            Assert.True(device.KeysSecretWrite(0, 1, null), device.LastError.Message);
-            Assert.True(device.KeysSecretWrite(0, 2, secret), device.LastError.Message);
-            Assert.Equal(secret, _panel.TokenSecret);
-
-            device.Disconnect();
-        }
-
-        [Fact]
-        public void MemoryWrittenIsReadBackWithinItsSize()
-        {
-            MirevelDeviceConnect device = Connect();
-            byte[] data = { 0x10, 0x20, 0x30, 0x40, 0x50 };
-
-            Assert.Equal(0x1000u, device.ReadMemSize(MirevelMemType.Eeprom));
-            Assert.True(device.WriteMem(MirevelMemType.Eeprom, 0x0FFB, data), device.LastError.Message);
-            Assert.Equal(data, device.ReadMem(MirevelMemType.Eeprom, 0x0FFB, 5));
-            Assert.Equal(new byte[] { 0xFF, 0x10 }, device.ReadMem(MirevelMemType.Eeprom, 0x0FFA, 2));
-
-            Assert.Null(device.ReadMem(MirevelMemType.Eeprom, 0x0FFB, 6));
-            Assert.Equal(MsrvCommand.GetText(MsrvCommandResult.DataWrong), device.LastError.Message);
-            Assert.Equal(uint.MaxValue, device.ReadMemSize(MirevelMemType.ExFlash));
-            Assert.Equal(MsrvCommand.GetText(MsrvCommandResult.TypMemNotSupport), device.LastError.Message);
 
             device.Disconnect();
         }

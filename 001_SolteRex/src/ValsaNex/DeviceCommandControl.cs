@@ -11,15 +11,7 @@ namespace ValsaNex
 		WriteSbin,
 		ResetConfig,
         CmdGuardOn,
-        CmdGuardOff,
-        WriteLinkPass,
-        WriteSn,
-        SyncTime,
-        KeysSecret,
-        KtsVibroTest,
-        ReadSibAnalogIn,
-        AkbHoursGet,
-        AkbHoursSet
+        CmdGuardOff
 	}
 
 	public delegate void DeviceCommandControlHandler(DeviceCommandControlOperation oper, object data);

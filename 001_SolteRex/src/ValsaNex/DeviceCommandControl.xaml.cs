@@ -7,9 +7,8 @@ namespace ValsaNex
     /// <summary>
     /// Service commands of the current panel. Each button carries its DeviceCommandControlOperation
     /// in Tag and hands it to the host through the DeviceCommandControlHandler given to Init, with
-    /// the value the operation needs: the partition index for CmdGuardOn/CmdGuardOff, the new
-    /// password for WriteLinkPass, the power for KtsVibroTest and the input number for
-    /// ReadSibAnalogIn; null for the others.
+    /// the value the operation needs: the partition index for CmdGuardOn/CmdGuardOff; null for
+    /// the others.
     /// </summary>
     public partial class DeviceCommandControl : UserControl
     {
@@ -41,15 +40,6 @@ namespace ValsaNex
                 case DeviceCommandControlOperation.CmdGuardOn:
                 case DeviceCommandControlOperation.CmdGuardOff:
                     data = PART_textBoxRazdel.Text.ToIntEx(10);
-                    break;
-                case DeviceCommandControlOperation.WriteLinkPass:
-                    data = PART_textBoxLinkPass.Text;
-                    break;
-                case DeviceCommandControlOperation.KtsVibroTest:
-                    data = (uint)PART_textBoxVibroPower.Text.ToIntEx(10);
-                    break;
-                case DeviceCommandControlOperation.ReadSibAnalogIn:
-                    data = PART_textBoxAnalogIn.Text.ToIntEx(10);
                     break;
             }
 

@@ -394,27 +394,6 @@ namespace ValsaNex
             ShowDeviceWindow(window);
         }
 
-        /// <summary>
-        /// The panel enters the key secret mode, then gets the secret kept in BlockRcd.
-        /// </summary>
-        private void KeysSecretWrite(MirevelDeviceModel model)
-        {
-            if (model.Config.BlockRcd == null)
-            {
-                return;
-            }
-
-            WindowWriteReadBase window = DeviceBaseRun(DeviceBaseOperation.KeysSecretWriteStart, model);
-            if (!window.AllComplete)
-            {
-                return;
-            }
-
-            window = new WindowWriteReadBase(DeviceBaseOperation.KeysSecretWriteFinalize, model);
-            window.KeysSecret8Bytes = Mem.Clone(model.Config.BlockRcd.TokenSecret.Buffer);
-            ShowDeviceWindow(window);
-        }
-
         #endregion
 
         #region views
@@ -718,7 +697,6 @@ namespace ValsaNex
                 return;
             }
 
-            WindowWriteReadBase window;
             switch (oper)
             {
                 case DeviceCommandControlOperation.ReadBase:
@@ -741,52 +719,6 @@ namespace ValsaNex
                     break;
                 case DeviceCommandControlOperation.CmdGuardOff:
                     GuardSet(model, (int)data, false);
-                    break;
-                case DeviceCommandControlOperation.WriteLinkPass:
-                    string pass = (string)data;
-                    if (string.IsNullOrEmpty(pass))
-                    {
-                        WindowMessageBox.ShowWarning("Введите новый пароль на связь");
-                        break;
-                    }
-                    model.LinkPassNew = pass;
-                    DeviceBaseRun(DeviceBaseOperation.WriteLinkPass, model);
-                    break;
-                case DeviceCommandControlOperation.WriteSn:
-                    DeviceBaseRun(DeviceBaseOperation.WriteSn, model);
-                    break;
-                case DeviceCommandControlOperation.SyncTime:
-                    DeviceBaseRun(DeviceBaseOperation.SyncTime, model);
-                    break;
-                case DeviceCommandControlOperation.KeysSecret:
-                    KeysSecretWrite(model);
-                    break;
-                case DeviceCommandControlOperation.KtsVibroTest:
-                    window = new WindowWriteReadBase(DeviceBaseOperation.KtsVibroTest, model);
-                    window.KtsVibroPower = (uint)data;
-                    ShowDeviceWindow(window);
-                    break;
-                case DeviceCommandControlOperation.ReadSibAnalogIn:
-                    window = new WindowWriteReadBase(DeviceBaseOperation.ReadSibAnalogIn, model);
-                    window.SibAnalogIn = (int)data;
-                    ShowDeviceWindow(window);
-                    if (window.AllComplete)
-                    {
-                        WindowMessageBox.ShowInformation(string.Format("Аналоговый вход {0}: {1} ({2})",
-                            window.SibAnalogIn, window.SibAnalogInValue, window.SibAnalogInValueReal));
-                    }
-                    break;
-                case DeviceCommandControlOperation.AkbHoursGet:
-                    window = DeviceBaseRun(DeviceBaseOperation.AkbHoursGet, model);
-                    if (window.AllComplete)
-                    {
-                        WindowMessageBox.ShowInformation("Наработка АКБ: " + window.AkbHours + " ч");
-                    }
-                    break;
-                case DeviceCommandControlOperation.AkbHoursSet:
-                    window = new WindowWriteReadBase(DeviceBaseOperation.AkbHoursSet, model);
-                    window.AkbHours = 0;
-                    ShowDeviceWindow(window);
                     break;
             }
         }
