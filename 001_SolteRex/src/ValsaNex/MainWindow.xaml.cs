@@ -314,9 +314,6 @@ namespace ValsaNex
                     softwdt.IsDirty = true;
                 }
             }
-
-            // RssiGraphEnable shows or hides the signal chart.
-            PART_monitorTalraliaControl.Model = model;
         }
 
         #endregion
@@ -426,7 +423,6 @@ namespace ValsaNex
             // After ConfigControl: the integration callback may hide the panel's own zones.
             PART_integrationControl.Model = model;
             PART_monitorControl.Model = model;
-            PART_monitorTalraliaControl.Model = model;
 
             // These views rebuild only when their Model changes value, so a panel shown again is
             // set after null.
