@@ -420,6 +420,7 @@ namespace ValsaNex
         private void ViewsModelSet(MirevelDeviceModel model)
         {
             PART_configControl.Model = model;
+            PART_configControl.Load();
             // After ConfigControl: the integration callback may hide the panel's own zones.
             PART_integrationControl.Model = model;
             PART_monitorControl.Model = model;
