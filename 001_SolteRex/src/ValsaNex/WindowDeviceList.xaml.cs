@@ -167,6 +167,7 @@ namespace ValsaNex
 				if (promt.ShowDialog() == true)
 				{
 					device.Model.Title = promt.Text;
+					device.Model.Save();
 				}
 			}
 		}
