@@ -206,5 +206,14 @@ namespace ValsaNex.Tests
             Assert.Equal(1u, version.Serial);
             Assert.Equal(MirevelDeviceTyp.Mirag_A4_02, version.DeviceTyp);
         }
+
+        /// <summary>
+        /// The text that About (WindowHistory.History) shows.
+        /// </summary>
+        [Fact]
+        public void AboutReadsTheHistoryText()
+        {
+            Assert.StartsWith("ValsaNex ", ResourcesWpf.ReadText("history.txt"));
+        }
     }
 }
