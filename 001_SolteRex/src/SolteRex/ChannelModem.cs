@@ -265,9 +265,9 @@ namespace SolteRex
 						{
 							// Получили ответ и не ждем что-то конкретное, завершить цикл ожидания
 							i = secTimeout * 10;	// Закончить цикл, но вернуть TRUE
-							// The sleep happens while the lock is held, so received data waits
-							// until it ends.
-							Thread.Sleep(50);		// подождать время формирования ответа (если мал, не успеет пройти вся строка ответа)
+							// The wait releases the lock, so received data can still be appended
+							// while it lasts.
+							Monitor.Wait(_evDataLock, 50);		// подождать время формирования ответа (если мал, не успеет пройти вся строка ответа)
 						}
 						else
 						{
@@ -275,7 +275,7 @@ namespace SolteRex
 							if(reply.ToLower().Contains(expectedSubStr.ToLower()))
 							{
 								i = secTimeout * 10;	// Закончить цикл, но вернуть TRUE
-								Thread.Sleep(50);		// подождать время формирования ответа (если мал, не успеет пройти вся строка ответа)
+								Monitor.Wait(_evDataLock, 50);		// подождать время формирования ответа (если мал, не успеет пройти вся строка ответа)
 							}
 						}
 					}
