@@ -184,6 +184,14 @@ namespace SolteRex
                         return false;
                     }
                 }
+                else
+                {
+                    LastError = new ModuleError(ModuleErrorCode.Exception, "Канал не открыт: подключение не установлено");
+                    trace_ERROR(LastError.Message);
+                    _socket.Close();
+                    _socket = null;
+                    return false;
+                }
             }
             catch (SocketException e)
             {
@@ -341,6 +349,7 @@ namespace SolteRex
             catch (SocketException se)
             {
                 trace_ERROR("Ошибка чтения OnDataReceived: " + se.Message);
+                IsClosedByRemote = true;
             }
         }
         #endregion
