@@ -134,7 +134,14 @@ namespace SolteRex
                     Overlapped o = new Overlapped(0, 0, readDoneEvent.SafeWaitHandle.DangerousGetHandle(), null);
                     NativeOverlapped* pOverlapped = o.Pack(_readCallback, buffer);
 
-                    WinApi.ReadFileEx(_ioHandle, lpBuffer, buffer.Length, pOverlapped, _readCallback);
+                    uint readOk = WinApi.ReadFileEx(_ioHandle, lpBuffer, buffer.Length, pOverlapped, _readCallback);
+                    if (readOk == 0)
+                    {
+                        trace_ERROR("Прерван прием, код " + WinApi.GetLastError().ToString());
+                        Overlapped.Free(pOverlapped);
+                        _readThreadRun = false;
+                        break;
+                    }
 
                     // Waits on the event set by ReadFinished, or by OnClose to end the loop.
                     _readDoneEvent.WaitOne();
@@ -145,6 +152,10 @@ namespace SolteRex
                     if (!_readThreadRun)
                     {
                         WinApi.CancelIo(_ioHandle);
+                        while (pOverlapped->InternalLow == (IntPtr)0x103) // STATUS_PENDING
+                        {
+                            _readDoneEvent.WaitOne();
+                        }
                         Overlapped.Free(pOverlapped);
                         
                         break;
@@ -262,6 +273,7 @@ namespace SolteRex
                         if (!_writeDoneEvent.WaitOne(5000))
                         {
                             WinApi.CancelIo(_ioHandle);
+                            _writeDoneEvent.WaitOne();
                             LastError = new ModuleError(ModuleErrorCode.SendError, "Таймаут выполнения записи в файл устройства USB");
                         }
                         else
