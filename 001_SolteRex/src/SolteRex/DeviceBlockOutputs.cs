@@ -723,6 +723,17 @@ namespace SolteRex
             }
             else if (TypDevice == MirevelDeviceTyp.Stemax_SX)
             {
+                Outputs[0].TacticItems.Clear();
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.Remote));
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.Siren));
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.MiragAlarm));
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.Fault));
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.Lamp));
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.Fire));
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.ActivateModeOn));
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.ActivateModeOff));
+                Outputs[0].TacticItems.Add(Attributes.ToText(OutputTactic.Unknow));
+
                 Outputs[1].TacticItems.Clear();
                 Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Siren));
                 Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.MiragAlarm));
@@ -734,35 +745,14 @@ namespace SolteRex
                 Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Remote));
                 Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Unknow));
 
-                Outputs[1].TacticItems.Clear();
-                Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Fault));
-                Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Siren));
-                if (IsNewTacticItemsSupported)
-                {
-                    Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.MiragAlarm));
-                }
-                Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Lamp));
-                Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Fire));
-                if (IsNewTacticItemsSupported)
-                {
-                    Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.ActivateModeOn));
-                    Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.ActivateModeOff));
-                }
-                if (IsTechReactionSupported)
-                {
-                    Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.TechReaction));
-                }
-                Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Remote));
-                Outputs[1].TacticItems.Add(Attributes.ToText(OutputTactic.Unknow));
-
                 Outputs[2].TacticItems.Clear();
-                Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.Lamp));
+                Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.Fault));
                 Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.Siren));
                 if (IsNewTacticItemsSupported)
                 {
                     Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.MiragAlarm));
                 }
-                Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.Fault));
+                Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.Lamp));
                 Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.Fire));
                 if (IsNewTacticItemsSupported)
                 {
@@ -775,6 +765,27 @@ namespace SolteRex
                 }
                 Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.Remote));
                 Outputs[2].TacticItems.Add(Attributes.ToText(OutputTactic.Unknow));
+
+                Outputs[3].TacticItems.Clear();
+                Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.Lamp));
+                Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.Siren));
+                if (IsNewTacticItemsSupported)
+                {
+                    Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.MiragAlarm));
+                }
+                Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.Fault));
+                Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.Fire));
+                if (IsNewTacticItemsSupported)
+                {
+                    Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.ActivateModeOn));
+                    Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.ActivateModeOff));
+                }
+                if (IsTechReactionSupported)
+                {
+                    Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.TechReaction));
+                }
+                Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.Remote));
+                Outputs[3].TacticItems.Add(Attributes.ToText(OutputTactic.Unknow));
             }
             else if (TypDevice == MirevelDeviceTyp.Mirag_GE_iX_01)
             {
