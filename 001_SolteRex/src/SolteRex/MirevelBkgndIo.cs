@@ -162,7 +162,7 @@ namespace SolteRex
                 // This is a reference comparison. Changing fields inside the same model object
                 // does not rebuild the list; only assigning a different object (or null) to
                 // ModelBkIo does.
-                if (ModelBkIo != _model)
+                if (ModelBkIo != _model || (_model == null && _bkgndIoElementList.Count != 0))
                 {
                     _model = ModelBkIo;
                     // The old list is cleared even when the new model is null, so polling stops
