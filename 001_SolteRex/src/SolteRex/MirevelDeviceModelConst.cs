@@ -208,11 +208,11 @@ namespace SolteRex
         #region Static.GetJournals
 
         /// <summary>
-        /// The lookup here uses a fixed device type, not the typ argument.
+        /// The lookup here uses the typ argument.
         /// </summary>
         public static List<MirevelDeviceModelConstJournal> GetJournals(MirevelDeviceTyp typ)
         {
-            MirevelDeviceModelConst model = Search(MirevelDeviceTyp.Mirag_A4_02);
+            MirevelDeviceModelConst model = Search(typ);
             return model.Journals;
         }
 
