@@ -954,14 +954,14 @@ namespace SolteRex
 								
 								var iResult = nResult;
 								
-								if ((cTmp2 & 0x80) != 0)
+								if ((data[cntr + nEventDataLen - 1] & 0x80) != 0)
 								{
 									iResult *= -1;
 								}
 								
-								// The fraction uses the unsigned nResult, so it never carries a
-								// minus sign.
-								strContentMessage = string.Format("{0}.{1,-3:D3}", iResult / 1000, nResult % 1000);
+								// The sign is written apart from the unsigned nResult, so magnitudes
+								// under 1000 keep it too.
+								strContentMessage = string.Format("{0}{1}.{2,-3:D3}", iResult < 0 ? "-" : "", nResult / 1000, nResult % 1000);
 							}
 							break;
 
