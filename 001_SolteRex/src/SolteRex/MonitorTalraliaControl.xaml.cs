@@ -663,9 +663,9 @@ namespace SolteRex
                     {
                         try
                         {
-                            // Opened in append mode with Windows-1251, so saving to an existing
-                            // file adds a second header line and more rows after the old content.
-                            _csv = new StreamWriter(fileDialog.FileName, true, Encoding.GetEncoding(1251) );
+                            // Opened with Windows-1251, overwriting any existing file so it holds
+                            // a single header line followed by the rows.
+                            _csv = new StreamWriter(fileDialog.FileName, false, Encoding.GetEncoding(1251) );
                             _csv.WriteLine(line);
                             foreach (RadioStatisticHour rh in model.RadioStatHourColl)
                             {
