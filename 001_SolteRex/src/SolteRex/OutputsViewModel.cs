@@ -763,6 +763,8 @@ namespace SolteRex
                     // For Md extension outputs the duration comes from TimeLinkSens in the sensor
                     // table entry.
                     r = _model.Config.BlockDvn.Talralia.Sensors[SENSOR_OUT_ATTR_BASE_IDX + _idx].TimeLinkSens;
+                    if (r == 0xFFFE)
+                        r = 0xFFFFFFFE;
                 }
                 else if (_cbOutput != null)
                 {
@@ -830,7 +832,7 @@ namespace SolteRex
                 {
                     // The Md path stores the duration as a ushort in TimeLinkSens. It marks the
                     // DVN block dirty only when the value changes.
-                    if (_model.Config.BlockDvn.Talralia.Sensors[SENSOR_OUT_ATTR_BASE_IDX + _idx].TimeLinkSens != newDelay)
+                    if (_model.Config.BlockDvn.Talralia.Sensors[SENSOR_OUT_ATTR_BASE_IDX + _idx].TimeLinkSens != (ushort)newDelay)
                     {
                         _model.Config.BlockDvn.Talralia.Sensors[SENSOR_OUT_ATTR_BASE_IDX + _idx].TimeLinkSens = (ushort)newDelay;
                         _model.Config.BlockDvn.IsDirty = true;
@@ -1238,6 +1240,10 @@ namespace SolteRex
                         {
                             base_idx = 1;
                         }
+                        if (_cbOutput.TermoIndex < base_idx)
+                            return "";
+                        if (_cbOutput.TermoIndex == base_idx)
+                            return "*";
                         UInt32 v = _cbOutput.TermoIndex - base_idx;
                         return v.ToString();
                     }
