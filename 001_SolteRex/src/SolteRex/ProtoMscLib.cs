@@ -64,19 +64,18 @@ namespace SolteRex
         delegate ClientLibResult dll_GetLastErrorDelegate(int hClient, byte[] buffer, int size);
 
         /// <summary>
-        /// These pointers are static but are set per instance in MscLoad and cleared in the
-        /// constructor, so creating a second instance wipes the entry points of one that is already
-        /// open.
+        /// These pointers belong to each instance; they are set in MscLoad and cleared in the
+        /// constructor, so creating a second instance leaves the entry points of an open one intact.
         /// </summary>
-        static dll_InitializeDelegate dll_Initialize;
-        static dll_GetInfoDelegate dll_GetInfo;
-        static dll_CreateDelegate dll_Create;
-        static dll_FinalizeDelegate dll_Finalize;
-        static dll_OpenDelegate dll_Open;
-        static dll_CloseDelegate dll_Close;
-        static dll_IsConnectedDelegate dll_IsConnected;
-        static dll_IOCtrlDelegate dll_IOCtrl;
-        static dll_GetLastErrorDelegate dll_GetLastError;
+        dll_InitializeDelegate dll_Initialize;
+        dll_GetInfoDelegate dll_GetInfo;
+        dll_CreateDelegate dll_Create;
+        dll_FinalizeDelegate dll_Finalize;
+        dll_OpenDelegate dll_Open;
+        dll_CloseDelegate dll_Close;
+        dll_IsConnectedDelegate dll_IsConnected;
+        dll_IOCtrlDelegate dll_IOCtrl;
+        dll_GetLastErrorDelegate dll_GetLastError;
 
         public uint DestinationSerial
         {
