@@ -106,7 +106,7 @@ namespace SolteRex
                                 (symbol == XMODEM_NAK) ||
                                 (symbol == XMODEM_SYMBOL_C) )
                             {
-                                byte[] buf = Mem.Clone( _bufIn, 0, 1 );
+                                byte[] buf = Mem.Clone( _bufIn, _countIn - 1, 1 );
                                 OnPacket( buf );
                                 ResetProto();
                             }
@@ -242,6 +242,7 @@ namespace SolteRex
             // reaches OnSend.
             cmdData = PreparePacket( cmdData );
             _readPacket = null;
+            _eventRead.Reset();
 
             if( !OnSend( cmdData ) )
             {
