@@ -2254,7 +2254,7 @@ namespace SolteRex
         {
             get
             {
-                if (_model.Config.BlockDvn != null)
+                if ((_model != null) && (_model.Config.BlockDvn != null))
                 {
                     if (_model.Config.BlockDvn.Proto == MirevelProto.PROTO_AYAX)
                     {
@@ -2661,7 +2661,7 @@ namespace SolteRex
                     int index = GetRadioSensorIdx();
                     if (index >= 0)
                     {
-                        int v = _model.Diag.BlockTalralia.Devs[index].hAuto;
+                        int v = GetRadioSensorDevice().hAuto;
                         if ((v >= 0) && (v <= 254))
                             return " Дым " + v.ToString() + "%";
                     }
@@ -2684,7 +2684,7 @@ namespace SolteRex
                     int index = GetRadioSensorIdx();
                     if (index >= 0)
                     {
-                        int v = _model.Diag.BlockTalralia.Devs[index].hRestore;
+                        int v = GetRadioSensorDevice().hRestore;
                         if ((v >= 0) && (v <= 254))
                             return " Тепло " + v.ToString() + "%";
                     }
@@ -2707,7 +2707,7 @@ namespace SolteRex
                     int index = GetRadioSensorIdx();
                     if (index >= 0)
                     {
-                        int v = _model.Diag.BlockTalralia.Devs[index].hPause;
+                        int v = GetRadioSensorDevice().hPause;
                         if ((v >= 0) && (v <= 254))
                             return " Пыль " + v.ToString() + "%";
                     }
@@ -3013,13 +3013,13 @@ namespace SolteRex
 
         /// <summary>
         /// Finds this sensor's diagnostic record by logical address. It searches up to four
-        /// diagnostic blocks in order and the first match wins. BlockTalralia must be present.
+        /// diagnostic blocks in order and the first match wins. A missing BlockTalralia is skipped.
         /// </summary>
         MirevelDiagTalraliaDevice GetRadioSensorDevice()
         {
             if (_model != null)
             {
-                for (int i = 0; i < _model.Diag.BlockTalralia.Count; i++)
+                for (int i = 0; (_model.Diag.BlockTalralia != null) && (i < _model.Diag.BlockTalralia.Count); i++)
                 {
                     if (_model.Diag.BlockTalralia.Devs[i].AdrLog == AdrLog)
                     {
