@@ -15,7 +15,7 @@ namespace SolteRex
         //--------------------------------------------
         static Rand()
         {
-            // This is the shared instance, and the Get overloads below do not use it.
+            // This is the shared instance, and the Get overloads below use it.
             Value = new System.Random();
         }
         /// <summary>
@@ -26,11 +26,15 @@ namespace SolteRex
         /// <returns>Случайное число от min до max - 1</returns>
         public static uint Get(uint min, uint max)
         {
-            Random random = new Random(DateTime.Now.Millisecond);
+            Random random = Value;
             // The range runs from min inclusive to max exclusive, as with Random.Next. When min
             // equals max the result is min, and after the casts to int a min above max throws
             // ArgumentOutOfRangeException.
-            int count = random.Next((int)min, (int)max);
+            int count;
+            lock (random)
+            {
+                count = random.Next((int)min, (int)max);
+            }
             return (uint)count;
         }
         //--------------------------------------------
