@@ -366,6 +366,14 @@ namespace SolteRex
                             isChanged = true;
                         }
                     }
+                    else if (value == Application.Current.FindResource("shlsTypEmerg").ToString())
+                    {
+                        if (shl.Typ != MirevelShlTyp.Emerg)
+                        {
+                            shl.Typ = MirevelShlTyp.Emerg;
+                            isChanged = true;
+                        }
+                    }
                     else if (value == Application.Current.FindResource("shlsTypBirp").ToString())
                     {
                         if (shl.Typ != MirevelShlTyp.Birp)
