@@ -78,12 +78,12 @@ namespace SolteRex
       }
     }
     /// <summary>
-    /// Starts from all bits set and clears only the four area bits that are off, so bits 4-31
-    /// always come back set; areas 1 and 3 on gives 0xFFFFFFF5.
+    /// Starts from the current Mask and sets or clears only the four area bits, so bits 4-31
+    /// keep the value they held.
     /// </summary>
     uint GetMask()
     {
-      uint mask = uint.MaxValue;
+      uint mask = Mask;
 
       foreach (var user in _items)
       {
@@ -91,6 +91,8 @@ namespace SolteRex
 
         if (user.Enable == false)
           mask &= ~m;
+        else
+          mask |= m;
       }
 
       return mask;
