@@ -260,7 +260,10 @@ namespace SolteRex
             byte[] buf = new byte[8];
             // The key is copied into a fresh 8-byte array, so editing in the window does not touch
             // the model buffer before OK.
-            Mem.Copy(buf, model.Config.BlockKeys.Keys[vm.Index].Buffer);
+            if (model.Config.BlockKeys != null)
+            {
+                Mem.Copy(buf, model.Config.BlockKeys.Keys[vm.Index].Buffer);
+            }
             w.RomId = buf;
             w.Pass = vm.Pass;
             w.DevTyp = model.Typ;
