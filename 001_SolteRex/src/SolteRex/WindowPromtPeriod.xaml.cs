@@ -95,9 +95,13 @@ namespace SolteRex
 
             int d = part1[0].ToIntEx();
             int m = part1[1].ToIntEx();
-            // Year is taken as two digits and offset by 2000, for example 24 becomes 2024; a
-            // four-digit year would give 4024.
-            int y = 2000 + part1[2].ToIntEx();
+            // A two-digit year is offset by 2000, for example 24 becomes 2024; a four-digit year
+            // is taken as is.
+            int y = part1[2].ToIntEx();
+            if (y < 100)
+            {
+                y += 2000;
+            }
             int ms = 0;
 
 
