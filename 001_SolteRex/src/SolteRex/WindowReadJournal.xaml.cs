@@ -238,8 +238,9 @@ namespace SolteRex
         //Рабочий поток
         private void ExecuteThread()
         {
-            // Success is assumed up front. Only a busy model or used-up attempts clear it, and the
-            // window closes by itself after the thread finishes only while it stays true.
+            // Success is assumed up front. Only a busy model, a journal writer that cannot be
+            // opened (it reports its own error) or used-up attempts clear it, and the window
+            // closes by itself after the thread finishes only while it stays true.
             _allComplete = true;
 
             if(!_model.ModelLockTry())
@@ -260,6 +261,7 @@ namespace SolteRex
                 if (!journal.JournalWriterOpen())
                 {
                     isOk = false;
+                    _allComplete = false;
                 }
             }
 
