@@ -26,6 +26,7 @@ namespace SolteRex
                 // Unbind all 32 rows first so rows no longer listed do not keep the previous
                 // device.
                 for (int i = 0; i < 32; i++) _monTempViewModelAll[i].ApplyViewModel(null);
+                _monTempViewModelColl.Clear();
 
                 if (value != null)
                 {
