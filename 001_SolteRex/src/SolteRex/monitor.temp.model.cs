@@ -29,9 +29,9 @@ namespace SolteRex
                         if (_model.Diag.BlockTemp.Present != 0)
                         {
                             // Two decimals with trailing zeros and separator trimmed: 21.50
-                            // becomes "21.5" and 22.00 becomes "22". Trimming also strips a zero
-                            // integer, so 0.00 gives an empty string and 10.00 gives "1".
-                            return string.Format("{0:0.00}", _model.Diag.BlockTemp.Value).TrimEnd(new char[] { '0', ',', '.' });
+                            // becomes "21.5" and 22.00 becomes "22". Integer zeros are kept, so
+                            // 0.00 gives "0" and 10.00 gives "10".
+                            return string.Format("{0:0.##}", _model.Diag.BlockTemp.Value);
                         }
                         else
                         {
@@ -52,7 +52,7 @@ namespace SolteRex
                                 var idx = _idx - 0;
                                 if (idx >= 0 && idx < 32)
                                 {
-                                    var strRet = string.Format("{0:0.00}", _model.Diag.TelemExDiag[idx]).TrimEnd(new char[] { '0', ',', '.' });
+                                    var strRet = string.Format("{0:0.##}", _model.Diag.TelemExDiag[idx]);
 
                                     return strRet;
                                 }
@@ -73,7 +73,7 @@ namespace SolteRex
                                     {
                                         if (_model.Diag.BlockExDs18.Items[idx].Present != 0)
                                         {
-                                            var strRet = string.Format("{0:0.00}", _model.Diag.BlockExDs18.Items[idx].Tmp).TrimEnd(new char[] { '0', ',', '.' });
+                                            var strRet = string.Format("{0:0.##}", _model.Diag.BlockExDs18.Items[idx].Tmp);
 
                                             return strRet;
                                         }
