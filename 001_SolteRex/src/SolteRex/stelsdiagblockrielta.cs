@@ -21,42 +21,42 @@ namespace SolteRex
         /// <summary>
         /// Тревога (АЛАРМ)
         /// </summary>
-        public bool Alarm { get { return Conv.GetBit(Value, 0); } set { Conv.SetBit(Value, 0, value); } }
+        public bool Alarm { get { return Conv.GetBit(Value, 0); } set { Value = Conv.SetBit(Value, 0, value); } }
 
         /// <summary>
         /// На Охране
         /// </summary>
-        public bool Guard { get { return Conv.GetBit(Value, 1); } set { Conv.SetBit(Value, 1, value); } }
+        public bool Guard { get { return Conv.GetBit(Value, 1); } set { Value = Conv.SetBit(Value, 1, value); } }
 
         /// <summary>
         /// Неисправность 2 (Плохие контакты на линии 2 устройства) определяется по закорачиванию на линии 2.
         /// </summary>
-        public bool Defect_2 { get { return Conv.GetBit(Value, 2); } set { Conv.SetBit(Value, 2, value); } }
+        public bool Defect_2 { get { return Conv.GetBit(Value, 2); } set { Value = Conv.SetBit(Value, 2, value); } }
 
         /// <summary>
         /// Неисправность 1 (Низкое напряжения на цепи сигнализации устройства)
         /// </summary>
-        public bool Defect_1 { get { return Conv.GetBit(Value, 3); } set { Conv.SetBit(Value, 3, value); } }
+        public bool Defect_1 { get { return Conv.GetBit(Value, 3); } set { Value = Conv.SetBit(Value, 3, value); } }
 
         /// <summary>
         /// Разряд аккумулятора (Низкое напряжения на вторичном источнике питания устройства, передаётся от проявившего неисправность устройства)
         /// </summary>
-        public bool DischargeSec { get { return Conv.GetBit(Value, 4); } set { Conv.SetBit(Value, 4, value); } }
+        public bool DischargeSec { get { return Conv.GetBit(Value, 4); } set { Value = Conv.SetBit(Value, 4, value); } }
 
         /// <summary>
         /// Разряд аккумулятора (Низкое напряжения на первичном источнике питания устройства (220 вольт)) , если в устройстве 12 вольт и оно при этом питается от 220 - эта ошибка не генерируется
         /// </summary>
-        public bool DischargePrim { get { return Conv.GetBit(Value, 5); } set { Conv.SetBit(Value, 5, value); } }
+        public bool DischargePrim { get { return Conv.GetBit(Value, 5); } set { Value = Conv.SetBit(Value, 5, value); } }
 
         /// <summary>
         /// Сработка тампера или вскрытие (открыта крышка в следствии взлома, может реагировать на датчик движения и одного извещателя)
         /// </summary>
-        public bool Sabotage { get { return Conv.GetBit(Value, 6); } set { Conv.SetBit(Value, 6, value); } }
+        public bool Sabotage { get { return Conv.GetBit(Value, 6); } set { Value = Conv.SetBit(Value, 6, value); } }
 
         /// <summary>
         /// Необходимо перезапросить объект, so Anew read DiagBlockTalralia
         /// </summary>
-        public bool Change { get { return Conv.GetBit(Value, 7); } set { Conv.SetBit(Value, 7, value); } }        
+        public bool Change { get { return Conv.GetBit(Value, 7); } set { Value = Conv.SetBit(Value, 7, value); } }        
     }
 
     // ------------------------------------------------------
