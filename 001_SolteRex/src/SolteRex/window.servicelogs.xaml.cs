@@ -454,9 +454,8 @@ namespace SolteRex
             bool? ok = form.ShowDialog();
             if (ok == true)
             {
-                // Trim only strips invalid file-name characters from the ends of the name, not
-                // from inside it.
-                string str = form.Text.Trim(System.IO.Path.GetInvalidFileNameChars());
+                // Invalid file-name characters are removed from anywhere in the name.
+                string str = string.Concat(form.Text.Split(System.IO.Path.GetInvalidFileNameChars()));
 
                 if (str.Length == 0)
                 {
