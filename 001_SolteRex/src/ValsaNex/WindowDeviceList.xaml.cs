@@ -267,6 +267,7 @@ namespace ValsaNex
 			{
 				window.CurrentDeviceSet(models[0]);
 			}
+			Close();
 		}
 
 		private void listViewDevices_MouseDoubleClick(object sender, MouseButtonEventArgs e)
