@@ -359,12 +359,18 @@ namespace ValsaNex
             draglist.Add(this);
             // DoDragDrop blocks until the drop ends, so DragStop always runs after the drop has
             // finished. The data is a one-element list under the "partite" format so that targets
-            // can read single and multiple drags the same way. BaseControl is used here without a
-            // null check.
-            BaseControl.DragStart(this);
+            // can read single and multiple drags the same way. BaseControl is notified only when
+            // it is assigned.
+            if (BaseControl != null)
+            {
+                BaseControl.DragStart(this);
+            }
             DataObject data = new DataObject("partite", draglist);
             DragDrop.DoDragDrop(this, data, DragDropEffects.Move);
-            BaseControl.DragStop(this);
+            if (BaseControl != null)
+            {
+                BaseControl.DragStop(this);
+            }
         }
 
         private void Border_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
