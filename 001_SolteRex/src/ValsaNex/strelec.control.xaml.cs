@@ -254,9 +254,9 @@ namespace ValsaNex
 
                 // Each zone name lives at Shls[offset + zone], after the module's own loop names,
                 // so zone 5 on a device with 8 loops is Shls[13]. Indices offset through offset +
-                // 31 are read, which covers zones 1 to 32 only.
+                // 63 are read, which covers zones 1 to 64.
                 int offset = MirevelDeviceModelConst.GetShlsCount(model.Typ);
-                for (int i = 0; i < STRELEC_ZONES_MAX_COUNT; i++)
+                for (int i = 0; i < STRELEC_ZONES_MAX_DIGIT; i++)
                 {
                     // A zone counts as present only when its stored name is non-empty. Deleting a
                     // zone therefore means blanking its name.
