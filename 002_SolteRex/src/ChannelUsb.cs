@@ -168,6 +168,10 @@ namespace SolteRex
                     if (!_readThreadRun)
                     {
                         WinApi.CancelIo(_ioHandle);
+                        // The cancelled read must complete before its overlapped is released.
+                        // While it is pending, ReadFinished has not run yet and will set the event.
+                        if (intOverlapped->InternalLow == (IntPtr)0x103)
+                            _readDoneEvent.WaitOne();
                         System.Threading.Overlapped.Free(intOverlapped);
                         break;
                     }
@@ -306,6 +310,8 @@ namespace SolteRex
                         if (!_writeDoneEvent.WaitOne(5000))
                         {
                             WinApi.CancelIo(_ioHandle);
+                            // Wait for the cancelled write to complete; this also consumes its signal.
+                            _writeDoneEvent.WaitOne();
                             LastError = new ModuleError(ModuleErrorCode.SendError,
                                 "Таймаут выполнения записи в файл устройства USB");
                         }
