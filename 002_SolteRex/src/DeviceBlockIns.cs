@@ -241,6 +241,7 @@ namespace SolteRex
                 // Each input is reset first, so the defaults for a model only replace the tactic,
                 // or the ignition values, on top of the factory settings.
                 Ins[i].Factory();
+                Ins[i].Index = i + 1;
 
                 // On Mirag_DT_02 and DT_03 ignition is input 3; on other models it is input 5.
                 if (TypDevice == MirevelDeviceTyp.Mirag_DT_02 || TypDevice == MirevelDeviceTyp.Mirag_DT_03)
