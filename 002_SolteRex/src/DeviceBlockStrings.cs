@@ -366,11 +366,10 @@ namespace SolteRex
             string[] strings = new string[STRING_COUNT];
             for (int i = 0; i < STRING_COUNT; i++)
             {
-                // Reads up to the terminator without a fixed length. When the string is not empty
-                // the offset is moved past the terminator; when it is empty the offset stays where
-                // it is.
+                // Reads up to the terminator without a fixed length. The offset is then moved past
+                // the terminator, also for an empty string, while it is still inside the buffer.
                 strings[i] = lst.GetString(0, null);
-                if (strings[i].Length > 0)
+                if (lst.Offset < buffer.Length)
                 {
                     lst.Offset++;
                 }
