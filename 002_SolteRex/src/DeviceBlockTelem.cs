@@ -104,9 +104,9 @@ namespace SolteRex
         /// <returns></returns>
         protected override bool OnWrite(byte[] buffer)
         {
-            // 936 = 8 + 32 * 29 for 32-filter devices. With 8 filters only the first 240 bytes of
-            // a 256-byte buffer are read, and the tail is ignored.
-            if ((buffer.Length != 256) && (buffer.Length != 936))
+            // 936 = 8 + 32 * 29 for 32-filter devices. A 256-byte buffer holds 8 filters only, so
+            // it is refused for more; with 8 filters only its first 240 bytes are read.
+            if ((buffer.Length != 256 || TelemLevel.Count > 8) && (buffer.Length != 936))
             {
                 return false;
             }
