@@ -551,11 +551,10 @@ namespace SolteRex
                                     multiplier *= 256;
                                     offsetFix++;
                                 }
-                                long v = ll; if ((c1 & 0x80) != 0) v = v * -1;
-                                // The fraction uses the unsigned ll, so a negative value keeps a
-                                // positive fraction part. Integer division drops the sign for
-                                // magnitudes under 1000, so -0.5 prints as "0.500".
-                                eventData = String.Format("{0}.{1,-3:D3}", v / 1000, ll % 1000);
+                                long v = ll; if ((buff[offs + datalen - 1] & 0x80) != 0) v = v * -1;
+                                // The sign is written apart from the unsigned ll, so magnitudes
+                                // under 1000 keep it too: -0.5 prints as "-0.500".
+                                eventData = String.Format("{0}{1}.{2,-3:D3}", v < 0 ? "-" : "", ll / 1000, ll % 1000);
                             }
                             break;
                         case JournalIDDataType.MIRAJ_ID_DATA_TYPE_INT_HEXFORMAT:

@@ -130,6 +130,20 @@ namespace ValsaNex.Tests
         }
 
         [Fact]
+        public void AFixedPointValueWithTheSignBitIsShownNegative()
+        {
+            _panel.LogEvent(JournalIDEventCode.MIRAJ_ID_EVENT_CODE_VALUE_LOW, 0, JournalIDDataType.MIRAJ_ID_DATA_TYPE_FIXEDPOINT, new byte[] { 0x39, 0xB0 });
+            _panel.LogEvent(JournalIDEventCode.MIRAJ_ID_EVENT_CODE_VALUE_LOW, 0, JournalIDDataType.MIRAJ_ID_DATA_TYPE_FIXEDPOINT, new byte[] { 0xF4, 0x81 });
+            MirevelDeviceConnect device = Connect();
+
+            Journal journal = LoadJournal(device, 65535, "");
+
+            Assert.StartsWith("Значение меньше порогового, Данные: -12.345 (", journal.List[0].Text);
+            Assert.StartsWith("Значение меньше порогового, Данные: -0.500 (", journal.List[1].Text);
+            device.Disconnect();
+        }
+
+        [Fact]
         public void ClearingTheJournalLeavesItEmpty()
         {
             MirevelDeviceConnect device = Connect();
