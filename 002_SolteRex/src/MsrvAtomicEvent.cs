@@ -47,40 +47,39 @@ namespace SolteRex
         //entity union
         public Byte Data8
         {
-            // These views index Buffer, which is rebuilt from the fields on every get, so offset 0
-            // is the low byte of Code, not of Data, and each setter writes into a throwaway copy.
-            get { return Buffer[0]; }
-            set { Buffer[0] = value; }
+            // These views index the data area directly, so offset 0 is the first byte of Data.
+            get { return _data[0]; }
+            set { _data[0] = value; }
         }
 
         public UInt16 Data16
         {
-            get { return Mem.GetByte16(Buffer, 0, Endianess.Little); }
-            set { Mem.PutByte16(Buffer, 0, value, Endianess.Little); }
+            get { return Mem.GetByte16(_data, 0, Endianess.Little); }
+            set { Mem.PutByte16(_data, 0, value, Endianess.Little); }
         }
 
         public UInt32 Data32
         {
-            get { return Mem.GetByte32(Buffer, 0, Endianess.Little); }
-            set { Mem.PutByte32(Buffer, 0, value, Endianess.Little); }
+            get { return Mem.GetByte32(_data, 0, Endianess.Little); }
+            set { Mem.PutByte32(_data, 0, value, Endianess.Little); }
         }
 
         public UInt64 Data64
         {
-            get { return Mem.GetByte64(Buffer, 0, Endianess.Little); }
-            set { Mem.PutByte64(Buffer, 0, value, Endianess.Little); }
+            get { return Mem.GetByte64(_data, 0, Endianess.Little); }
+            set { Mem.PutByte64(_data, 0, value, Endianess.Little); }
         }
 
         public float DataFloat
         {
-            get { return Mem.GetFloat(Buffer, 0); }
-            set { Mem.PutFloat(Buffer, 0, value); }
+            get { return Mem.GetFloat(_data, 0); }
+            set { Mem.PutFloat(_data, 0, value); }
         }
 
         public double DataDouble
         {
-            get { return Mem.GetDouble(Buffer, 0); }
-            set { Mem.PutDouble(Buffer, 0, value); }
+            get { return Mem.GetDouble(_data, 0); }
+            set { Mem.PutDouble(_data, 0, value); }
         }
 
         public byte[] Buffer
