@@ -72,19 +72,19 @@ namespace SolteRex
 		public bool Valid
 		{
 			get { return Conv.GetBit(Value, 0); }
-			set { Conv.SetBit(Value, 0, value); }
+			set { _value = Conv.SetBit(_value, 0, value); }
 		}
 
 		public bool Motion
 		{
 			get { return Conv.GetBit(Value, 1); }
-			set { Conv.SetBit(Value, 1, value); }
+			set { _value = Conv.SetBit(_value, 1, value); }
 		}
 
 		public bool Detect
 		{
 			get { return Conv.GetBit(Value, 2); }
-			set { Conv.SetBit(Value, 2, value); }
+			set { _value = Conv.SetBit(_value, 2, value); }
 		}
 
 	}
