@@ -364,6 +364,7 @@ namespace SolteRex
 
             // Clearing before sending keeps an older answer from being returned for this request.
             _readPacket = null;
+            _eventRead.Reset();
             if (!OnSend(pkt))
             {
                 LastError = _channel.LastError;
