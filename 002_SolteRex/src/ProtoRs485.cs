@@ -572,6 +572,12 @@ namespace SolteRex
                                 packet.Data = packetDataWithoutTrans.ToArray();                                
                             }
 
+                            if (packet.Data.Length < 3)
+                            {
+                                LastError = new ModuleError(ModuleErrorCode.Exception, "ошибка длины принятого пакета");
+                                return null;
+                            }
+
                             if (packet.Data[0] == cmdAdr && packet.Data[1] == (byte)cmdNumber)
                             {
                                 // Nonzero status is turned into an error text and the data is not
