@@ -173,6 +173,7 @@ namespace SolteRex
               // готовимся к приему новой посылки
               ResetProto();
             }
+            else ResetProto();
 
             break;
 
@@ -314,6 +315,7 @@ namespace SolteRex
       // Cleared before sending, because the reply may arrive on the channel's thread before
       // WaitPacket starts.
       _readPacket = null;
+      _eventRead.Reset();
       if (OnSend(cmdData) == false)
       {
         LastError = _channel.LastError;
