@@ -382,7 +382,7 @@ namespace SolteRex
 
                 if (IsXmodem)
                 {
-                    SetKey(KEY_DEFAULT);
+                    SetKey(isSbinX ? KEY_DEFAULT_SBINX : KEY_DEFAULT);
                     headerBuf = Encrypt(_header.Buffer);
                     buffer = Mem.Concat(headerBuf, dataBuf);
                     _file = buffer;
@@ -573,7 +573,10 @@ namespace SolteRex
                         // A one-byte Ok only works once a packet number above 0 has been received;
                         // before that there is nothing to continue from.
                         if (_packetNumMax > 0)
+                        {
                             _packetNum = _packetNumMax + 1;
+                            return SbinResult.BlockOk;
+                        }
                         else
                             return SbinResult.WrongFormat;
                     }
@@ -592,14 +595,14 @@ namespace SolteRex
         }
 
         /// <summary>
-        /// XMODEM uses &lt;= because _file holds the header as well as SoftSize bytes of data, so
-        /// it needs one more packet than the data alone.
+        /// XMODEM adds the 128-byte header to the limit because _file holds the header as well as
+        /// SoftSize bytes of data, so it needs one more packet than the data alone.
         /// </summary>
         public bool NextBlock()
         {
             int addr = _packetNum * _packetSize;
 
-            return IsXmodem ? addr <= Header.SoftSize : addr < Header.SoftSize;
+            return IsXmodem ? addr < Header.SoftSize + PACKET_SIZE_DEFAULT : addr < Header.SoftSize;
         }
 
         public bool IsLastBlock()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -219,6 +220,35 @@ namespace ValsaNex.Tests
             Assert.StartsWith("Обновление ПО, Версия: 2.6.c (Код соб.=1043,", LoadJournal(device, 65535, "").List.Single().Text);
 
             device.Disconnect();
+        }
+
+        [Fact]
+        public void XmodemSendsTheWholeFileUpToItsPartialLastPacket()
+        {
+            var image = new byte[1000];
+            new Random(5).NextBytes(image);
+            var version = new MirevelDeviceVersion(2, 6, (byte)'c', 7, 0, 0, 0);
+            version.Typ = MirevelDeviceTyp.SKP_12_01;
+            byte[] file = new Sbin().EncodeFile(null, version, image, false, false);
+            var sbin = new Sbin();
+            Assert.True(sbin.DecodeFile(file, false));
+            Assert.True(sbin.IsXmodem);
+
+            var sent = new List<byte>();
+            // ProtoXmodem answers each ACK with Ok, the packets taken and the packet size 128
+            for (int taken = 1; ; taken++)
+            {
+                sent.AddRange(sbin.GetBlock());
+                Assert.Equal(SbinResult.BlockOk, sbin.DecodeBlock(new byte[] { 0, (byte)taken, (byte)(taken >> 8), 128, 0 }));
+                if (!sbin.NextBlock())
+                {
+                    break;
+                }
+            }
+
+            Assert.Equal(file, sent.Take(file.Length));
+            // A one-byte Ok asks for the packet after the highest one taken
+            Assert.Equal(SbinResult.BlockOk, sbin.DecodeBlock(new byte[] { (byte)SbinResult.Ok }));
         }
 
         [Fact]
