@@ -27,14 +27,16 @@ namespace SolteRex
     // --------------------------------------------------------------
     private void ApplySort(IEnumerable<T> sortedItems)
     {
-      // ToList fixes the target order before any Move changes Items, and list.IndexOf gives each
-      // item's target slot.
+      // ToList fixes the target order before any Move changes Items, and each item's position in
+      // list is its target slot.
       List<T> list = sortedItems.ToList();
       // Items are placed in target order, so every slot before the current one is already final.
       // Each Move raises its own CollectionChanged.
-      foreach (T item in list)
+      for (int i = 0; i < list.Count; i++)
       {
-        Move(IndexOf(item), list.IndexOf(item));
+        int j = i;
+        while (!EqualityComparer<T>.Default.Equals(Items[j], list[i])) j++;
+        Move(j, i);
       }
     }
 
