@@ -153,10 +153,11 @@ namespace SolteRex
         {
             if (_month == 0) _month = 1;
             if (_day == 0) _day = 1;
-            // Adds 2000, so the year is expected to be the 0-63 offset decoded from packed data.
+            // Adds 2000 when the year is the 0-63 offset decoded from packed data; a larger year is
+            // taken as a full calendar year.
             // DateTime throws for day values the month does not have, for example day 31 in month
             // 2.
-            return new DateTime(_year + 2000, _month, _day, _hour, _min, _sec, _msec);
+            return new DateTime(_year > 63 ? _year : _year + 2000, _month, _day, _hour, _min, _sec, _msec);
         }
 
         public static DateTime ToDateTime(UInt32 value)
