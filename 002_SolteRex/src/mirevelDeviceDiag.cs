@@ -176,6 +176,7 @@ namespace SolteRex {
         private bool SetBlock(MirevelDiagBlockBase blockBase) {
             for (int i = 0; i < _blocks.Count; i++) {
                 if (_blocks[i].Typ == blockBase.Typ) {
+                    _blocks[i] = blockBase;
                     return true;
                 }
             }
