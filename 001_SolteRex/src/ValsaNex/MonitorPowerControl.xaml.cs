@@ -26,12 +26,11 @@ namespace ValsaNex
             get { return (MirevelDeviceModel) GetValue(ModelProperty); }
             set
             {
-                // Setting a non-null model rebuilds the rows; a null model leaves the existing
-                // rows untouched.
+                // Setting a non-null model rebuilds the rows; a null model leaves no rows.
                 SetValue(ModelProperty, value);
+                _monPowerViewModelColl.Clear();
                 if (value != null)
                 {
-                    _monPowerViewModelColl.Clear();
                     int count = 0x00;
                     // Both branches give two rows, mains and battery, matching the two indices
                     // MonitorPowerViewModel handles.

@@ -25,13 +25,13 @@ namespace ValsaNex
         {
             get { return (MirevelDeviceModel) GetValue(ModelProperty); }
             // Setting the model rebuilds the row list, so rows always match the current device
-            // type; a null model leaves the old rows in place.
+            // type; a null model leaves no rows.
             set
             {
                 SetValue(ModelProperty, value);
+                _monShlViewModelColl.Clear();
                 if (value != null)
                 {
-                    _monShlViewModelColl.Clear();
                     var count = 0x00;
                     // Mirag_A8_01 has eight zone loops; every other type gets four, and each row
                     // index must stay within the model's Shls arrays.

@@ -21,13 +21,12 @@ namespace ValsaNex
             set
             {
                 SetValue(ModelProperty, value);
+                // Rebuilt on every assignment so that rows from an earlier device do not
+                // remain.
+                _monNetsViewModelColl.Clear();
 
                 if (value != null)
                 {
-                    // Rebuilt on every assignment so that rows from an earlier device do not
-                    // remain.
-                    _monNetsViewModelColl.Clear();
-
                     Int32 count;
                     // Both branches give 2, one row per CAN bus.
                     switch (value.Typ)

@@ -21,13 +21,12 @@ namespace ValsaNex
             set
             {
 				SetValue(ModelProperty, value);
+				// Rebuilt on every assignment because the number of outputs depends on the
+				// device type.
+				_monOutViewModelColl.Clear();
 
                 if (value != null)
                 {
-					// Rebuilt on every assignment because the number of outputs depends on the
-					// device type.
-					_monOutViewModelColl.Clear();
-
 					Int32 count;
 					switch(value.Typ)
 					{

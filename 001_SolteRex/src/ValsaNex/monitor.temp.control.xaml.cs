@@ -20,13 +20,12 @@ namespace ValsaNex
             set
             {
                 SetValue(ModelProperty, value);
+                // The rows are rebuilt on every model assignment, so the same control can be
+                // reused for another device without stale rows.
+                _monTempViewModelColl.Clear();
 
                 if (value != null)
                 {
-                    // The rows are rebuilt on every model assignment, so the same control can be
-                    // reused for another device without stale rows.
-                    _monTempViewModelColl.Clear();
-
                     int count;
                     // Both branches give 5: one built-in sensor plus up to 4 extra ones on
                     // external buses. Row 0 is the built-in one.
