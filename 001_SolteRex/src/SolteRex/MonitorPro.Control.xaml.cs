@@ -278,8 +278,9 @@ namespace SolteRex
                     // describes the same device.
                     for (int i = 0; i < rsSample.SensorValid; ++i)
                     {
-                        rsSample.StatisticAdrLog[i] = tmpModel.Diag.BlockTalralia.Devs[i].AdrLog;
-                        rsSample.StatisticRssi[i] = tmpModel.Diag.BlockTalralia.Devs[i].Rssi;
+                        MirevelDiagTalraliaDevice dev = tmpModel.GetRadioSensorDiagAbsolute(i);
+                        rsSample.StatisticAdrLog[i] = dev.AdrLog;
+                        rsSample.StatisticRssi[i] = dev.Rssi;
                     }
                     tmpModel.RadioStatSampleInsert(rsSample);
                 }
