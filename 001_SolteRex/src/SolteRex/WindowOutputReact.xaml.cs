@@ -619,9 +619,8 @@ namespace SolteRex
             {
                 OutputTactic ot = OutputTactic.МенеджерВыходов_ПользовательскаяРеакция;
 
-                // Trim removes invalid file-name characters from the ends of the name only, not
-                // from the middle.
-                string s = d.Text.Trim(Path.GetInvalidFileNameChars());
+                // Invalid file-name characters are removed from anywhere in the name.
+                string s = string.Concat(d.Text.Split(Path.GetInvalidFileNameChars()));
 
                 if (s.Length == 0) { WindowMessageBox.ShowError(Application.Current.FindResource("nameNotAssignedAdditionCanceled").ToString()); return; }
 
