@@ -17,7 +17,8 @@ namespace SolteRex
 		/// <summary>
 		/// Formats: DateTimeMsec "dd.MM.yyyy HH:mm:ss.fff", DateTime "dd.MM.yyyy HH:mm:ss", Time
 		/// "HH:mm:ss", Date "dd.MM.yyyy", TimeMSec "HH:mm:ss.fff", YYYYMMDD "yyyyMMdd", AsText
-		/// "d MMMM yyyy HH:mm", Backup "yyyy-MM-dd_HH-mm-ss" (usable in file names).
+		/// "d MMMM yyyy HH:mm", Backup "yyyy-MM-dd_HH-mm-ss" (usable in file names),
+		/// DdMmYyyyHhMmSs "dd/MM/yyyy HH:mm:ss" (slashes whatever the culture).
 		/// </summary>
 		public static string ToStringEx(this DateTime time, TimeStampFormat format)
 		{
@@ -30,6 +31,7 @@ namespace SolteRex
 				case TimeStampFormat.YYYYMMDD:	{ return time.ToString("yyyyMMdd"); }
 				case TimeStampFormat.AsText:	{ return time.ToString("d MMMM yyyy HH:mm"); }
 				case TimeStampFormat.Backup:	{ return time.ToString("yyyy-MM-dd_HH-mm-ss"); }
+				case TimeStampFormat.DdMmYyyyHhMmSs:	{ return time.ToString(@"dd\/MM\/yyyy HH:mm:ss"); }
 			}
 
 			return time.ToString("dd.MM.yyyy HH:mm:ss.fff");
