@@ -20,49 +20,49 @@ namespace SolteRex
         public bool Alarm
         {
             get { return Conv.GetBit(Value, 0); }
-            set { Conv.SetBit(Value, 0, value); }
+            set { Value = Conv.SetBit(Value, 0, value); }
         }
 
         public bool Guard
         {
             get { return Conv.GetBit(Value, 1); }
-            set { Conv.SetBit(Value, 1, value); }
+            set { Value = Conv.SetBit(Value, 1, value); }
         }
 
         public bool Defect_2
         {
             get { return Conv.GetBit(Value, 2); }
-            set { Conv.SetBit(Value, 2, value); }
+            set { Value = Conv.SetBit(Value, 2, value); }
         }
 
         public bool Defect_1
         {
             get { return Conv.GetBit(Value, 3); }
-            set { Conv.SetBit(Value, 3, value); }
+            set { Value = Conv.SetBit(Value, 3, value); }
         }
 
         public bool DischargeSec
         {
             get { return Conv.GetBit(Value, 4); }
-            set { Conv.SetBit(Value, 4, value); }
+            set { Value = Conv.SetBit(Value, 4, value); }
         }
 
         public bool DischargePrim
         {
             get { return Conv.GetBit(Value, 5); }
-            set { Conv.SetBit(Value, 5, value); }
+            set { Value = Conv.SetBit(Value, 5, value); }
         }
 
         public bool Sabotage
         {
             get { return Conv.GetBit(Value, 6); }
-            set { Conv.SetBit(Value, 6, value); }
+            set { Value = Conv.SetBit(Value, 6, value); }
         }
 
         public bool Change
         {
             get { return Conv.GetBit(Value, 7); }
-            set { Conv.SetBit(Value, 7, value); }
+            set { Value = Conv.SetBit(Value, 7, value); }
         }
     }
 
@@ -83,49 +83,49 @@ namespace SolteRex
         public bool DischargePrim
         {
             get { return Conv.GetBit(Value, 0); }
-            set { Conv.SetBit(Value, 0, value); }
+            set { Value = Conv.SetBit(Value, 0, value); }
         }
 
         public bool SuspendArmingTimeout
         {
             get { return Conv.GetBit(Value, 1); }
-            set { Conv.SetBit(Value, 1, value); }
+            set { Value = Conv.SetBit(Value, 1, value); }
         }
 
         public bool IsOffline
         {
             get { return Conv.GetBit(Value, 2); }
-            set { Conv.SetBit(Value, 2, value); }
+            set { Value = Conv.SetBit(Value, 2, value); }
         }
 
         public bool Sabotage
         {
             get { return Conv.GetBit(Value, 3); }
-            set { Conv.SetBit(Value, 3, value); }
+            set { Value = Conv.SetBit(Value, 3, value); }
         }
 
         public bool Alarm
         {
             get { return Conv.GetBit(Value, 4); }
-            set { Conv.SetBit(Value, 4, value); }
+            set { Value = Conv.SetBit(Value, 4, value); }
         }
 
         public bool Guard
         {
             get { return Conv.GetBit(Value, 5); }
-            set { Conv.SetBit(Value, 5, value); }
+            set { Value = Conv.SetBit(Value, 5, value); }
         }
 
         public bool Defect_1
         {
             get { return Conv.GetBit(Value, 6); }
-            set { Conv.SetBit(Value, 6, value); }
+            set { Value = Conv.SetBit(Value, 6, value); }
         }
 
         public bool NotLearnt
         {
             get { return Conv.GetBit(Value, 7); }
-            set { Conv.SetBit(Value, 7, value); }
+            set { Value = Conv.SetBit(Value, 7, value); }
         }
     }
 
