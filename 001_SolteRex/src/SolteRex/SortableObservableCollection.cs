@@ -24,17 +24,19 @@ namespace SolteRex
         }
 
         /// <summary>
-        /// ToList fixes the sorted order before Move starts changing Items. Each item moves from
-        /// its current index to its sorted index, raising one Move notification per item instead of
-        /// a single Reset.
+        /// ToList fixes the sorted order before Move starts changing Items. Each position of the
+        /// sorted list is filled in turn from the items not yet placed, raising one Move
+        /// notification per item instead of a single Reset.
         /// </summary>
         private void ApplySort(IEnumerable<T> sortedItems)
         {
             var sortedItemsList = sortedItems.ToList();
 
-            foreach (var item in sortedItemsList)
+            for (int i = 0; i < sortedItemsList.Count; i++)
             {
-                Move(IndexOf(item), sortedItemsList.IndexOf(item));
+                int j = i;
+                while (!EqualityComparer<T>.Default.Equals(Items[j], sortedItemsList[i])) j++;
+                Move(j, i);
             }
         }
 
