@@ -124,9 +124,9 @@ namespace SolteRex
 
         public DateTime ToDateTime()
         {
-            // Assumes the stored year is an offset from 2000; a year set through the full-year
-            // constructor is used unchanged as well, so FromDateTime(2024) would give year 4024.
-            DateTime dt = new DateTime(_year + 2000, _month, _day, _hour, _min, _sec, _msec);
+            // Adds 2000 when the year is the 0-63 offset decoded from packed data; a larger year is
+            // taken as a full calendar year.
+            DateTime dt = new DateTime(_year > 63 ? _year : _year + 2000, _month, _day, _hour, _min, _sec, _msec);
             return dt;
         }
 
