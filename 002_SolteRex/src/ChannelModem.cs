@@ -290,14 +290,15 @@ namespace SolteRex
                         if (expectedSubStr == null) // переход в канал передачи данных, общение выключено
                         {
                             // Setting i to the limit ends the loop after this pass. The interrupt
-                            // check below still runs once more.
+                            // check below still runs once more. The wait releases the lock, so the
+                            // rest of the reply can still be appended while it lasts.
                             i = secTimeout * 10;
-                            Thread.Sleep(50);
+                            Monitor.Wait(_evDataLock, 50);
                         }
                         else if (rpl.ToLower().Contains(expectedSubStr.ToLower()))
                         {
                             i = secTimeout * 10;
-                            Thread.Sleep(50);
+                            Monitor.Wait(_evDataLock, 50);
                         }
                     }
                 }
