@@ -385,9 +385,10 @@ namespace SolteRex
             }
             catch (SocketException exc)
             {
-                // A socket error also ends the read chain without re-arming, but IsClosedByRemote
-                // stays false.
+                // A socket error also ends the read chain without re-arming, so the channel is
+                // marked closed by the remote side like a zero-length read.
                 trace_ERROR("Ошибка чтения OnDataReceived: " + exc.Message);
+                IsClosedByRemote = true;
             }
         }
     }
