@@ -158,7 +158,13 @@ namespace SolteRex
                     NativeOverlapped* intOverlapped =
                        StartOverlaped.Pack(_readCallback, ReadBuffer);
 
-                    WinApi.ReadFileEx(_ioHandle, bptr, ReadBuffer.Length, intOverlapped, _readCallback);
+                    if (WinApi.ReadFileEx(_ioHandle, bptr, ReadBuffer.Length, intOverlapped, _readCallback) == 0)
+                    {
+                        trace_ERROR("Прерван прием, код " + WinApi.GetLastError().ToString());
+                        System.Threading.Overlapped.Free(intOverlapped);
+                        _readThreadRun = false;
+                        break;
+                    }
 
                     // ожидание конца ввода
                     _readDoneEvent.WaitOne();
