@@ -66,18 +66,18 @@ namespace SolteRex
         private delegate ClientLibResult dll_OpenDelegate(Int32 hClient, string host, Int32 port, string login, string pass);
 
         /// <summary>
-        /// These are static but set per instance, so two instances share one set of entry points.
-        /// The last one loaded wins.
+        /// These belong to each instance; they are set in MscLoad, so a second instance leaves the
+        /// entry points of an open one intact.
         /// </summary>
-        private static dll_InitializeDelegate dll_Initialize = null;
-        private static dll_GetInfoDelegate dll_GetInfo = null;
-        private static dll_CreateDelegate dll_Create = null;
-        private static dll_FinalizeDelegate dll_Finalize = null;
-        private static dll_OpenDelegate dll_Open = null;
-        private static dll_CloseDelegate dll_Close = null;
-        private static dll_IsConnectedDelegate dll_IsConnected = null;
-        private static dll_IOCtrlDelegate dll_IOCtrl = null;
-        private static dll_GetLastErrorDelegate dll_GetLastError = null;
+        private dll_InitializeDelegate dll_Initialize = null;
+        private dll_GetInfoDelegate dll_GetInfo = null;
+        private dll_CreateDelegate dll_Create = null;
+        private dll_FinalizeDelegate dll_Finalize = null;
+        private dll_OpenDelegate dll_Open = null;
+        private dll_CloseDelegate dll_Close = null;
+        private dll_IsConnectedDelegate dll_IsConnected = null;
+        private dll_IOCtrlDelegate dll_IOCtrl = null;
+        private dll_GetLastErrorDelegate dll_GetLastError = null;
 
         #endregion PV - DLL functions
 
@@ -130,8 +130,6 @@ namespace SolteRex
 
             _pcnVersionString = "";
             _pcnID = 0;
-            // Clearing the shared statics here also drops entry points that another live instance
-            // may still be using.
             dll_Initialize = null;
             dll_GetInfo = null;
             dll_Create = null;
@@ -268,7 +266,7 @@ namespace SolteRex
                             // Strips the 127 escape byte from the reply so the result code ends up
                             // at index 2 as for short numbers. For example, 05 7F C8 00 becomes 05
                             // C8 00.
-                            if (cmdAdr > 0 && dataOut[0] == cmdAdr && dataOut[1] == 127)
+                            if (cmdAdr > 0 && dataOut.Length >= 3 && dataOut[0] == cmdAdr && dataOut[1] == 127)
                             {
                                 List<byte> temp = new List<byte>();
                                 for (int i = 0; i < dataOut.Length; i++)
@@ -279,7 +277,11 @@ namespace SolteRex
                             }
                         }
 
-                        // Replies shorter than 3 bytes throw IndexOutOfRangeException here.
+                        if (dataOut.Length < 3)
+                        {
+                            LastError = new ModuleError(ModuleErrorCode.Exception, "ошибка длины принятого пакета");
+                            return null;
+                        }
                         int cmdResult = dataOut[2];
                         if (cmdResult != (byte)MsrvCommandResult.Ok)
                         {
