@@ -1254,6 +1254,12 @@ namespace SolteRex
 								rxPacket.Data = list2.ToArray();
 							}
 
+							if (rxPacket.Data.Length < 3)
+							{
+								LastError = new ModuleError(ModuleErrorCode.Exception, "ошибка длины принятого пакета");
+								return null;
+							}
+
 							if (rxPacket.Data[0] == cmdAdr && rxPacket.Data[1] == (byte)cmdNumber)
 							{
 								if (rxPacket.Data[2] != (int)MsrvCommandResult.Ok)
