@@ -320,6 +320,11 @@ namespace SolteRex
                     }
 
                     // проверяем подтверждение выполнения команды
+                    if (inBuffer.Length < 3)
+                    {
+                        LastError = new ModuleError(ModuleErrorCode.Exception, "ошибка длины принятого пакета");
+                        return null;
+                    }
                     int cmdRes = inBuffer[2];
                     // For commands, a non-Ok result byte turns the reply into null with the
                     // panel's result text. Other subpacket types are returned without this check.

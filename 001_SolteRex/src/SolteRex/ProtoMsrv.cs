@@ -1107,6 +1107,12 @@ namespace SolteRex
                                 ack.Data = newData.ToArray();
                             }
 
+                            if (ack.Data.Length < 3)
+                            {
+                                LastError = new ModuleError(ModuleErrorCode.Exception, "ошибка длины принятого пакета");
+                                return null;
+                            }
+
                             if (ack.Data[0] == cmdAdr && ack.Data[1] == (byte)cmdNumber)
                             {
                                 if (ack.Data[2] != (byte)MsrvCommandResult.OK)
