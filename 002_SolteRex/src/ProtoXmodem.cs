@@ -279,6 +279,7 @@ namespace SolteRex
 
       // Cleared so only a reply arriving from here on can satisfy the wait.
       _readPacket = null;
+      _eventRead.Reset();
       byte[] inPacket = WaitPacket(-1);
       if (inPacket == null) return false;
 

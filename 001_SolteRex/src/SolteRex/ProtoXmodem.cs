@@ -100,8 +100,8 @@ namespace SolteRex
                         }
                         else
                         {
-                            // Bytes other than these three stay in the buffer without being
-                            // reported. Only the overflow check below clears them.
+                            // Bytes other than these three are dropped without being reported,
+                            // so the next byte is read at index 0 again.
                             if( (symbol == XMODEM_ACK) ||
                                 (symbol == XMODEM_NAK) ||
                                 (symbol == XMODEM_SYMBOL_C) )
@@ -110,6 +110,7 @@ namespace SolteRex
                                 OnPacket( buf );
                                 ResetProto();
                             }
+                            else ResetProto();
                         }
                         break;
 
@@ -204,6 +205,7 @@ namespace SolteRex
         {
             trace_NOTIFY( "Синхронизация с устройством (XMODEM)" );
             _readPacket = null;
+            _eventRead.Reset();
             byte[] buf = WaitPacket( -1 );
             if( buf == null ) return false;
             if( (buf.Length == 1) &&
