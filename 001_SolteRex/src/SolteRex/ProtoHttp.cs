@@ -454,6 +454,7 @@ namespace SolteRex
       byte[] buf = PreparePacket(Packet);
       // Отправить в канал.
       _readPacket = null;
+      _eventRead.Reset();
       if (!OnSend(buf))
       {
         // Ошибка при передаче в канале.
