@@ -175,10 +175,20 @@ namespace SolteRex
 
 		/// <summary>
 		/// Text from the next size bytes (Windows-1251), up to the first zero byte; with trim, the
-		/// characters of trim are also removed from its end.
+		/// characters of trim are also removed from its end. Size 0 reads up to the next zero byte
+		/// and leaves Offset on it.
 		/// </summary>
 		public string GetString(int size, string trim = null)
 		{
+			if (size == 0)
+			{
+				int end = Offset < _data.Count ? _data.IndexOf(0, Offset) : -1;
+				size = (end < 0 ? _data.Count : end) - Offset;
+				if (size <= 0)
+				{
+					return "";
+				}
+			}
 			byte[] buffer = GetBuffer(size);
 			int length = Array.IndexOf(buffer, (byte)0);
 			string text = _encoding.GetString(buffer, 0, length < 0 ? buffer.Length : length);
