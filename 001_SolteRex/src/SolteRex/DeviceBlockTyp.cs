@@ -199,12 +199,12 @@ namespace SolteRex
             base.Version = list.GetByte8();
             this.Reserved = list.GetBuffer(7);
             string[] strArray = new string[STRING_COUNT];
-            // Strings are read in slot order. The offset is moved by one only after a non-empty
-            // string. Changing this step shifts every later slot.
+            // Strings are read in slot order. The offset is moved past each terminator, also for
+            // an empty string, while it is still inside the buffer.
             for (int i = 0; i < STRING_COUNT; i++)
             {
                 strArray[i] = list.GetString(0, null);
-                if (strArray[i].Length > 0)
+                if (list.Offset < buffer.Length)
                 {
                     list.Offset++;
                 }
