@@ -205,6 +205,41 @@ namespace ValsaNex.Tests
             version.FromBuffer(answer);
             Assert.Equal(1u, version.Serial);
             Assert.Equal(MirevelDeviceTyp.Mirag_A4_02, version.DeviceTyp);
+
+            // Telem takes 256 bytes only while it has 8 filters or fewer; its own image is 936.
+            var telem = new DeviceBlockTelem();
+            telem.SetTypDevice(MirevelDeviceTyp.Mirag_A4_04);
+            telem.Factory();
+            telem.TelemLevel[20].Param0 = 7;
+            telem.FromBuffer(new byte[256]);
+            Assert.Equal(7, telem.TelemLevel[20].Param0);
+            telem.SetTypDevice(MirevelDeviceTyp.Mirag_A4_02);
+            telem.Factory();
+            telem.TelemLevel[3].Param0 = 9;
+            bytes = telem.ToBuffer();
+            telem.Factory();
+            telem.FromBuffer(bytes);
+            Assert.Equal(9, telem.TelemLevel[3].Param0);
+        }
+
+        [Fact]
+        public void NamesAfterAnEmptyNameSurviveTheBlockBytes()
+        {
+            var strings = new DeviceBlockStrings();
+            strings.SetTypDevice(MirevelDeviceTyp.Mirag_A4_02);
+            strings.Factory();
+            strings.Device = "Panel";
+            strings.Users[1] = "User2";
+            strings.Shls[75] = "Zone76";
+            byte[] bytes = strings.ToBuffer();
+
+            strings.Factory();
+            strings.FromBuffer(bytes);
+            Assert.Equal("Panel", strings.Device);
+            Assert.Equal("", strings.Users[0]);
+            Assert.Equal("User2", strings.Users[1]);
+            Assert.Equal("Zone76", strings.Shls[75]);
+            Assert.Equal(bytes, strings.ToBuffer());
         }
 
         /// <summary>
