@@ -12,13 +12,13 @@ using System.Windows.Threading;
 namespace SolteRex
 {
     /// <summary>Делегат по завершению опроса таба.</summary>
-    public delegate void MirevelMirevelBkgndIoHandler(DeviceBaseOperation oper);
+    public delegate void MirevelBkgndIoHandler(DeviceBaseOperation oper);
 
     /// <summary>Класс управления фоновым опросом устройства для таба Mon или Config.</summary>
     public class MirevelBkgndIo
     {
         /// <summary>Событие по завершению опроса элемента.</summary>
-        public event MirevelMirevelBkgndIoHandler CallbackUpdateStatistics;
+        public event MirevelBkgndIoHandler CallbackUpdateStatistics;
 
         /// <summary>Модель прибора.</summary>
         private MirevelDeviceModel _model;

@@ -411,7 +411,7 @@ namespace SolteRex
             if (!this._bkgndIo.IsRefreshInProgress)
             {
                 this._bkgndIo.CallbackUpdateStatistics += 
-                    new MirevelMirevelBkgndIoHandler(_bkgndIo_CallbackUpdateStatistics);
+                    new MirevelBkgndIoHandler(_bkgndIo_CallbackUpdateStatistics);
                 this._bkgndIo.RefreshCycleStart();
             }
 
@@ -437,7 +437,7 @@ namespace SolteRex
                 // Removal with a new delegate instance works because delegates for the same method
                 // and target compare equal.
                 this._bkgndIo.CallbackUpdateStatistics -= 
-                    new MirevelMirevelBkgndIoHandler(_bkgndIo_CallbackUpdateStatistics);
+                    new MirevelBkgndIoHandler(_bkgndIo_CallbackUpdateStatistics);
                 this._bkgndIo.RefreshCycleStop();
             }
         }
