@@ -323,16 +323,16 @@ namespace SolteRex
                 return;
             }
 
-            // Despite its name, err is true when a connection object exists and work may proceed.
-            bool err = true;
+            // True when a connection object exists and work may proceed.
+            bool hasDevice = true;
             _device = model.GetDeviceConnect(_device);
             if (_device == null)
             {
                 _thread.RaiseCallbackAsync(model.GetDeviceConnectNullReason());
-                err = false;
+                hasDevice = false;
             }
 
-            if (err)
+            if (hasDevice)
             {
                 if (!_device.IsConnected) { _device.Connect(model.Typ, model.Serial, _thread.EventInterruptThread); }
                 if (_device.IsConnected)
@@ -898,17 +898,16 @@ namespace SolteRex
         private int LookForEmptyFlexNumber(int sensorNumberFlex)
         {
             int retNum = -1;
-            bool[] shlsFree;
+            bool[] shlsUsed;
             int iobusNum = 0;
 
-            // Despite the name, shlsFree[n] true means number n is used; the scan looks for a
-            // false entry.
-            shlsFree = _model.GetShlsUsed(iobusNum);
+            // shlsUsed[n] true means number n is used; the scan looks for a false entry.
+            shlsUsed = _model.GetShlsUsed(iobusNum);
             // Checks numbers 0 to 254 once round from the given start, wrapping to 0, and skips
             // numbers already given to listed items; -1 when none is free.
             for (int i = 0; i < 255; i++)
             {
-                if (!shlsFree[sensorNumberFlex])
+                if (!shlsUsed[sensorNumberFlex])
                 {
                     bool isBusyByLiviList = false;
                     foreach (LiviSearchInfo item in SensorLiviList)
