@@ -492,10 +492,10 @@ namespace ValsaNex
         }
 
         /// <summary>
-        /// param_0 is the partition index or the output number from 1, param_1 is 1 to switch on
+        /// number is the partition index or the output number from 1, state is 1 to switch on
         /// and 0 to switch off.
         /// </summary>
-        private void Partite_Callback(PartiteEventTyp typ, int param_0, int param_1)
+        private void Partite_Callback(PartiteEventTyp typ, int number, int state)
         {
             MirevelDeviceModel model = _manager.Current;
             if (model == null)
@@ -506,10 +506,10 @@ namespace ValsaNex
             switch (typ)
             {
                 case PartiteEventTyp.GuardOnOff:
-                    GuardSet(model, param_0, param_1 == 1);
+                    GuardSet(model, number, state == 1);
                     break;
                 case PartiteEventTyp.OutputOnOff:
-                    RelaySet(model, param_0, param_1 == 1);
+                    RelaySet(model, number, state == 1);
                     break;
                 case PartiteEventTyp.Save:
                     _manager.Save();

@@ -32,5 +32,5 @@ namespace ValsaNex
 		Save
 	}
 
-	public delegate void PartiteCallback(PartiteEventTyp typ, int param_0, int param_1);
+	public delegate void PartiteCallback(PartiteEventTyp typ, int number, int state);
 }

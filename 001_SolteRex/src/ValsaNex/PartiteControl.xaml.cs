@@ -216,8 +216,8 @@ namespace ValsaNex
         }
 
         /// <summary>
-        /// param_0 is the tile's number (the partition index, or the output number from 1), param_1
-        /// is 1 to switch on and 0 to switch off.
+        /// The callback's number is the tile's number (the partition index, or the output number
+        /// from 1), its state is 1 to switch on and 0 to switch off.
         /// </summary>
         private void ContextMenu_ItemClick(MenuItem sender, PartiteContextMenuOperation oper, PartiteBaseControl item)
         {
