@@ -92,7 +92,7 @@ namespace SolteRex
 				bl.AddByte8(0);
 			}
 
-			bl.AddString(PlayFile, 9);
+			bl.AddString(PlayFile, PLAYFILE_SIZE);
 
 			return bl.Buffer;
 		}

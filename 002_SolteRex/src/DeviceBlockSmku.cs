@@ -231,9 +231,7 @@ namespace SolteRex
 			
 			for (int i = 0; i < SMKU_CHANNELS_COUNT; i++)
 			{
-				// The slice size 24 must stay equal to MirevelChannelSmku.TOTAL_SIZE, or every
-				// channel after the first is misaligned.
-				Channels[i].Buffer = bl.GetBuffer(24);
+				Channels[i].Buffer = bl.GetBuffer(MirevelChannelSmku.TOTAL_SIZE);
 			}
 
 			return true;

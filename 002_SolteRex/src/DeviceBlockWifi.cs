@@ -81,8 +81,8 @@ namespace SolteRex
             base(DeviceBlockBaseTyp.Wifi)
         {
             Reserved = new byte[RESERVED_SIZE];
-            Points = new MirevelIpPoint[4];
-            for (int i = 0; i < 4; i++)
+            Points = new MirevelIpPoint[POINT_COUNT];
+            for (int i = 0; i < POINT_COUNT; i++)
             {
                 Points[i] = new MirevelIpPoint();
             }

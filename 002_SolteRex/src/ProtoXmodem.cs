@@ -22,8 +22,7 @@ namespace SolteRex
     public const byte XMODEM_ACK    = 0x06;
     public const byte XMODEM_NAK    = 0x15;
     /// <summary>
-    /// 0x17 opens a two-byte reply. Receive compares against the literal 0x17, so the two must stay
-    /// equal.
+    /// 0x17 opens a two-byte reply.
     /// </summary>
     public const byte XMODEM_NAK2   = 0x17;
     public const byte XMODEM_SYMBOL_C = 0x43;
@@ -153,7 +152,7 @@ namespace SolteRex
         {
           // 0-я стадия, ищем начало пакета
           case 0:
-            if (dat == 0x17)
+            if (dat == XMODEM_NAK2)
             { // принят символ 0x17, за ним следует еще один байт ответа
               _parserStage = 1;
             }
@@ -181,7 +180,7 @@ namespace SolteRex
           case 1:
             // Every byte is stored before the switch, so the two bytes sit at indexes 0 and 1.
             // Stage 1 always ends the reply after one more byte, whatever it is.
-            if (_bufIn[0] == 0x17)
+            if (_bufIn[0] == XMODEM_NAK2)
             {
               // сформируем данные пакета
               byte[] packet1 = Mem.Clone(_bufIn, 0, 2);

@@ -1203,7 +1203,7 @@ namespace SolteRex
             for (int i = 0; i < partite2.RazdelKeys2.Length; i++)
             {
                 int razdel = partite2.RazdelKeys2[i];
-                if ((razdel >= 16) || ((selfMask & (1u << razdel)) == 0))
+                if ((razdel >= MirevelDeviceConst.RAZDEL_MAX_COUNT) || ((selfMask & (1u << razdel)) == 0))
                 {
                     partite2.RazdelKeys2[i] = (byte)selfRazdel;
                     partite2.IsDirty = true;
@@ -1221,7 +1221,7 @@ namespace SolteRex
             if (Config == null)
                 return;
 
-            bool[] razdelNeedsEntry = new bool[16];
+            bool[] razdelNeedsEntry = new bool[MirevelDeviceConst.RAZDEL_MAX_COUNT];
             bool isAnyPaused = false;
 
             int shlCount = MirevelDeviceModelConst.GetShlsCount(Typ);
