@@ -26,14 +26,13 @@ namespace SolteRex
         /// <returns>Случайное число от min до max - 1</returns>
         public static uint Get(uint min, uint max)
         {
-            Random random = Value;
             // The range runs from min inclusive to max exclusive, as with Random.Next. When min
             // equals max the result is min, and after the casts to int a min above max throws
             // ArgumentOutOfRangeException.
             int count;
-            lock (random)
+            lock (Value)
             {
-                count = random.Next((int)min, (int)max);
+                count = Value.Next((int)min, (int)max);
             }
             return (uint)count;
         }
