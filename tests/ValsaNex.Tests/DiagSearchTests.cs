@@ -119,7 +119,7 @@ namespace ValsaNex.Tests
             DallasRomId[] ids = device.SearchTemperatureSensors();
 
             Assert.NotNull(ids);
-            Assert.Equal(8, ids.Length);
+            Assert.Equal(MirevelDeviceStub.DS18_COUNT, ids.Length);
             Assert.Equal(0x5A00000123456728UL, ids[0].Value64);
             Assert.Equal(0x3100000ABCDEF028UL, ids[1].Value64);
             Assert.Equal(0UL, ids[2].Value64);
