@@ -260,9 +260,9 @@ namespace SolteRex
                             // For the Tech tactic, the duration is forced to "always on" before
                             // the tactic is stored.
                             tactic = OutputTactic.Tech;
-                            if (DurationSelectedItem != (String)Application.Current.FindResource("comboAlways").ToString())
+                            if (DurationSelectedItem != Application.Current.FindResource("comboAlways").ToString())
                             {
-                                DurationSelectedItem = (String)Application.Current.FindResource("comboAlways").ToString();
+                                DurationSelectedItem = Application.Current.FindResource("comboAlways").ToString();
                                 OnPropertyChanged("DurationSelectedItem");
                             }
                         }
@@ -331,31 +331,31 @@ namespace SolteRex
                 if (value == null)
                     return;
 
-                if (value == (String)Application.Current.FindResource("tacticSiren").ToString())
+                if (value == Application.Current.FindResource("tacticSiren").ToString())
                     Tactic =  OutputTactic.Alarm.ToText();
-                else if (value == "*" + (String)Application.Current.FindResource("tacticSiren").ToString())
+                else if (value == "*" + Application.Current.FindResource("tacticSiren").ToString())
                     Tactic = "*" + OutputTactic.Alarm.ToText();
-                else if (value == (String)Application.Current.FindResource("tacticFault").ToString())
+                else if (value == Application.Current.FindResource("tacticFault").ToString())
                     Tactic = "Неисправность";
-                else if (value == "*" + (String)Application.Current.FindResource("tacticFault").ToString())
+                else if (value == "*" + Application.Current.FindResource("tacticFault").ToString())
                     Tactic = "*Неисправность";
-                else if (value == (String)Application.Current.FindResource("tacticGuardState").ToString())
+                else if (value == Application.Current.FindResource("tacticGuardState").ToString())
                     Tactic = "Режим охраны";
-                else if (value == (String)Application.Current.FindResource("tacticTech").ToString())
+                else if (value == Application.Current.FindResource("tacticTech").ToString())
                     Tactic = "Технологическая";
-                else if (value == "*" + (String)Application.Current.FindResource("tacticTech").ToString())
+                else if (value == "*" + Application.Current.FindResource("tacticTech").ToString())
                     Tactic = "*Технологическая";
-                else if (value == (String)Application.Current.FindResource("tacticArmBlock").ToString())
+                else if (value == Application.Current.FindResource("tacticArmBlock").ToString())
                     Tactic = OutputTactic.Lock.ToText();
-                else if (value == (String)Application.Current.FindResource("tacticUserDefined").ToString())
+                else if (value == Application.Current.FindResource("tacticUserDefined").ToString())
                     Tactic = "*" + OutputTactic.UserTune.ToText();
-                else if (value == (String)Application.Current.FindResource("tacticUserNotConfigured").ToString())
+                else if (value == Application.Current.FindResource("tacticUserNotConfigured").ToString())
                     Tactic = "*Не настроена";
-                else if (value == (String)Application.Current.FindResource("tacticReleControl").ToString())
+                else if (value == Application.Current.FindResource("tacticReleControl").ToString())
                     Tactic = OutputTactic.Control.ToText();
-                else if (value == (String)Application.Current.FindResource("typOff").ToString())
+                else if (value == Application.Current.FindResource("typOff").ToString())
                     Tactic = OutputTactic.Off.ToText();
-                else if (value == "*" + (String)Application.Current.FindResource("tacticAlarm").ToString())
+                else if (value == "*" + Application.Current.FindResource("tacticAlarm").ToString())
                     Tactic = "*Тревога";
                 else
                     Tactic = value;
@@ -719,30 +719,30 @@ namespace SolteRex
                 List<String> ret = new List<String>();
                 if (_model == null)
                     return ret;
-                ret.Add((String)Application.Current.FindResource("comboAlways").ToString());
-                ret.Add((String)Application.Current.FindResource("comboSeconds2").ToString());
-                ret.Add((String)Application.Current.FindResource("comboSeconds3").ToString());
-                ret.Add((String)Application.Current.FindResource("comboSeconds5").ToString());
-                ret.Add((String)Application.Current.FindResource("comboSeconds7").ToString());
-                ret.Add((String)Application.Current.FindResource("comboSeconds10").ToString());
-                ret.Add((String)Application.Current.FindResource("comboSeconds15").ToString());
-                ret.Add((String)Application.Current.FindResource("comboSeconds20").ToString());
-                ret.Add((String)Application.Current.FindResource("comboSeconds30").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinute").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinutes2").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinutes3").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinutes5").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinutes7").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinutes10").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinutes15").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinutes20").ToString());
-                ret.Add((String)Application.Current.FindResource("comboMinutes30").ToString());
-                ret.Add((String)Application.Current.FindResource("comboHour").ToString());
-                ret.Add((String)Application.Current.FindResource("comboHours2").ToString());
-                ret.Add((String)Application.Current.FindResource("comboHours3").ToString());
+                ret.Add(Application.Current.FindResource("comboAlways").ToString());
+                ret.Add(Application.Current.FindResource("comboSeconds2").ToString());
+                ret.Add(Application.Current.FindResource("comboSeconds3").ToString());
+                ret.Add(Application.Current.FindResource("comboSeconds5").ToString());
+                ret.Add(Application.Current.FindResource("comboSeconds7").ToString());
+                ret.Add(Application.Current.FindResource("comboSeconds10").ToString());
+                ret.Add(Application.Current.FindResource("comboSeconds15").ToString());
+                ret.Add(Application.Current.FindResource("comboSeconds20").ToString());
+                ret.Add(Application.Current.FindResource("comboSeconds30").ToString());
+                ret.Add(Application.Current.FindResource("comboMinute").ToString());
+                ret.Add(Application.Current.FindResource("comboMinutes2").ToString());
+                ret.Add(Application.Current.FindResource("comboMinutes3").ToString());
+                ret.Add(Application.Current.FindResource("comboMinutes5").ToString());
+                ret.Add(Application.Current.FindResource("comboMinutes7").ToString());
+                ret.Add(Application.Current.FindResource("comboMinutes10").ToString());
+                ret.Add(Application.Current.FindResource("comboMinutes15").ToString());
+                ret.Add(Application.Current.FindResource("comboMinutes20").ToString());
+                ret.Add(Application.Current.FindResource("comboMinutes30").ToString());
+                ret.Add(Application.Current.FindResource("comboHour").ToString());
+                ret.Add(Application.Current.FindResource("comboHours2").ToString());
+                ret.Add(Application.Current.FindResource("comboHours3").ToString());
                 if ((_model.Typ != MirevelDeviceTyp.Sti1Pa) && (_model.Typ != MirevelDeviceTyp.Sti1PaAir))
                 {
-                    ret.Add((String)Application.Current.FindResource("comboBlink").ToString());
+                    ret.Add(Application.Current.FindResource("comboBlink").ToString());
                 }
 
                 return ret;
@@ -772,30 +772,30 @@ namespace SolteRex
                 }
                 switch (r)
                 {
-                    case 0: return (String)Application.Current.FindResource("comboAlways").ToString();
-                    case 2: return (String)Application.Current.FindResource("comboSeconds2").ToString();
-                    case 3: return (String)Application.Current.FindResource("comboSeconds3").ToString();
-                    case 5: return (String)Application.Current.FindResource("comboSeconds5").ToString();
-                    case 7: return (String)Application.Current.FindResource("comboSeconds7").ToString();
-                    case 10: return (String)Application.Current.FindResource("comboSeconds10").ToString();
-                    case 15: return (String)Application.Current.FindResource("comboSeconds15").ToString();
-                    case 20: return (String)Application.Current.FindResource("comboSeconds20").ToString();
-                    case 30: return (String)Application.Current.FindResource("comboSeconds30").ToString();
-                    case 60: return (String)Application.Current.FindResource("comboMinute").ToString();
-                    case 120: return (String)Application.Current.FindResource("comboMinutes2").ToString();
-                    case 180: return (String)Application.Current.FindResource("comboMinutes3").ToString();
-                    case 300: return (String)Application.Current.FindResource("comboMinutes5").ToString();
-                    case 420: return (String)Application.Current.FindResource("comboMinutes7").ToString();
-                    case 600: return (String)Application.Current.FindResource("comboMinutes10").ToString();
-                    case 900: return (String)Application.Current.FindResource("comboMinutes15").ToString();
-                    case 1200: return (String)Application.Current.FindResource("comboMinutes20").ToString();
-                    case 1800: return (String)Application.Current.FindResource("comboMinutes30").ToString();
-                    case 3600: return (String)Application.Current.FindResource("comboHour").ToString();
-                    case 7200: return (String)Application.Current.FindResource("comboHours2").ToString();
-                    case 10800: return (String)Application.Current.FindResource("comboHours3").ToString();
-                    case 0xFFFFFFFE: return (String)Application.Current.FindResource("comboBlink").ToString();
+                    case 0: return Application.Current.FindResource("comboAlways").ToString();
+                    case 2: return Application.Current.FindResource("comboSeconds2").ToString();
+                    case 3: return Application.Current.FindResource("comboSeconds3").ToString();
+                    case 5: return Application.Current.FindResource("comboSeconds5").ToString();
+                    case 7: return Application.Current.FindResource("comboSeconds7").ToString();
+                    case 10: return Application.Current.FindResource("comboSeconds10").ToString();
+                    case 15: return Application.Current.FindResource("comboSeconds15").ToString();
+                    case 20: return Application.Current.FindResource("comboSeconds20").ToString();
+                    case 30: return Application.Current.FindResource("comboSeconds30").ToString();
+                    case 60: return Application.Current.FindResource("comboMinute").ToString();
+                    case 120: return Application.Current.FindResource("comboMinutes2").ToString();
+                    case 180: return Application.Current.FindResource("comboMinutes3").ToString();
+                    case 300: return Application.Current.FindResource("comboMinutes5").ToString();
+                    case 420: return Application.Current.FindResource("comboMinutes7").ToString();
+                    case 600: return Application.Current.FindResource("comboMinutes10").ToString();
+                    case 900: return Application.Current.FindResource("comboMinutes15").ToString();
+                    case 1200: return Application.Current.FindResource("comboMinutes20").ToString();
+                    case 1800: return Application.Current.FindResource("comboMinutes30").ToString();
+                    case 3600: return Application.Current.FindResource("comboHour").ToString();
+                    case 7200: return Application.Current.FindResource("comboHours2").ToString();
+                    case 10800: return Application.Current.FindResource("comboHours3").ToString();
+                    case 0xFFFFFFFE: return Application.Current.FindResource("comboBlink").ToString();
                 }
-                return (String)Application.Current.FindResource("comboAlways").ToString();
+                return Application.Current.FindResource("comboAlways").ToString();
             }
             set
             {
@@ -804,28 +804,28 @@ namespace SolteRex
                     return;
 
                 uint newDelay = 0;
-                if (value == (String)Application.Current.FindResource("comboAlways").ToString()) newDelay = 0;
-                else if (value == (String)Application.Current.FindResource("comboSeconds2").ToString()) newDelay = 2;
-                else if (value == (String)Application.Current.FindResource("comboSeconds3").ToString()) newDelay = 3;
-                else if (value == (String)Application.Current.FindResource("comboSeconds5").ToString()) newDelay = 5;
-                else if (value == (String)Application.Current.FindResource("comboSeconds7").ToString()) newDelay = 7;
-                else if (value == (String)Application.Current.FindResource("comboSeconds10").ToString()) newDelay = 10;
-                else if (value == (String)Application.Current.FindResource("comboSeconds15").ToString()) newDelay = 15;
-                else if (value == (String)Application.Current.FindResource("comboSeconds20").ToString()) newDelay = 20;
-                else if (value == (String)Application.Current.FindResource("comboSeconds30").ToString()) newDelay = 30;
-                else if (value == (String)Application.Current.FindResource("comboMinute").ToString()) newDelay = 60;
-                else if (value == (String)Application.Current.FindResource("comboMinutes2").ToString()) newDelay = 120;
-                else if (value == (String)Application.Current.FindResource("comboMinutes3").ToString()) newDelay = 180;
-                else if (value == (String)Application.Current.FindResource("comboMinutes5").ToString()) newDelay = 300;
-                else if (value == (String)Application.Current.FindResource("comboMinutes7").ToString()) newDelay = 420;
-                else if (value == (String)Application.Current.FindResource("comboMinutes10").ToString()) newDelay = 600;
-                else if (value == (String)Application.Current.FindResource("comboMinutes15").ToString()) newDelay = 900;
-                else if (value == (String)Application.Current.FindResource("comboMinutes20").ToString()) newDelay = 1200;
-                else if (value == (String)Application.Current.FindResource("comboMinutes30").ToString()) newDelay = 1800;
-                else if (value == (String)Application.Current.FindResource("comboHour").ToString()) newDelay = 3600;
-                else if (value == (String)Application.Current.FindResource("comboHours2").ToString()) newDelay = 7200;
-                else if (value == (String)Application.Current.FindResource("comboHours3").ToString()) newDelay = 10800;
-                else if (value == (String)Application.Current.FindResource("comboBlink").ToString()) newDelay = 0xFFFFFFFE;
+                if (value == Application.Current.FindResource("comboAlways").ToString()) newDelay = 0;
+                else if (value == Application.Current.FindResource("comboSeconds2").ToString()) newDelay = 2;
+                else if (value == Application.Current.FindResource("comboSeconds3").ToString()) newDelay = 3;
+                else if (value == Application.Current.FindResource("comboSeconds5").ToString()) newDelay = 5;
+                else if (value == Application.Current.FindResource("comboSeconds7").ToString()) newDelay = 7;
+                else if (value == Application.Current.FindResource("comboSeconds10").ToString()) newDelay = 10;
+                else if (value == Application.Current.FindResource("comboSeconds15").ToString()) newDelay = 15;
+                else if (value == Application.Current.FindResource("comboSeconds20").ToString()) newDelay = 20;
+                else if (value == Application.Current.FindResource("comboSeconds30").ToString()) newDelay = 30;
+                else if (value == Application.Current.FindResource("comboMinute").ToString()) newDelay = 60;
+                else if (value == Application.Current.FindResource("comboMinutes2").ToString()) newDelay = 120;
+                else if (value == Application.Current.FindResource("comboMinutes3").ToString()) newDelay = 180;
+                else if (value == Application.Current.FindResource("comboMinutes5").ToString()) newDelay = 300;
+                else if (value == Application.Current.FindResource("comboMinutes7").ToString()) newDelay = 420;
+                else if (value == Application.Current.FindResource("comboMinutes10").ToString()) newDelay = 600;
+                else if (value == Application.Current.FindResource("comboMinutes15").ToString()) newDelay = 900;
+                else if (value == Application.Current.FindResource("comboMinutes20").ToString()) newDelay = 1200;
+                else if (value == Application.Current.FindResource("comboMinutes30").ToString()) newDelay = 1800;
+                else if (value == Application.Current.FindResource("comboHour").ToString()) newDelay = 3600;
+                else if (value == Application.Current.FindResource("comboHours2").ToString()) newDelay = 7200;
+                else if (value == Application.Current.FindResource("comboHours3").ToString()) newDelay = 10800;
+                else if (value == Application.Current.FindResource("comboBlink").ToString()) newDelay = 0xFFFFFFFE;
                 else newDelay = 0;
 
                 if ((_model != null) && _isForExtensionDevice && (_model.Typ == MirevelDeviceTyp.Md))
