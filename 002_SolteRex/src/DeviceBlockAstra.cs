@@ -252,7 +252,7 @@ namespace SolteRex
             ByteList list = new ByteList(buffer);
             // Each sensor takes the next 2 bytes in array order.
             for (int index = 0; index < 256; index++)
-                Sensors[index].Buffer = list.GetBuffer(2);
+                Sensors[index].Buffer = list.GetBuffer(DeviceBlockAstraSensor.TOTAL_SIZE);
         }
         #endregion
     }

@@ -387,7 +387,7 @@ namespace SolteRex
             Reserved = list.GetBuffer(RESERVED_SIZE);
             // Sensors start at offset 32, each taking the next 8 bytes.
             for (int index = 0; index < 66; index++)
-                Sensors[index].Buffer = list.GetBuffer(8);
+                Sensors[index].Buffer = list.GetBuffer(DeviceBlockAstraMSensor.TOTAL_SIZE);
         }
 
         /// <summary>

@@ -367,7 +367,7 @@ namespace SolteRex
 
             for (int i = 0; i < POINT_COUNT; i++)
             {
-                Points[i].Buffer = b.GetBuffer(16);
+                Points[i].Buffer = b.GetBuffer(MirevelIpPoint.TOTAL_SIZE);
             }
 
             return true;

@@ -283,7 +283,7 @@ namespace SolteRex
             // The block begins with the reserved bytes. Sensor data starts at offset 32.
             Reserved = list.GetBuffer(RESERVED_SIZE);
             for (int index = 0; index < 99; index++)
-                Sensors[index].Buffer = list.GetBuffer(8);
+                Sensors[index].Buffer = list.GetBuffer(DeviceBlockLeoSensor.TOTAL_SIZE);
         }
 
         /// <summary>

@@ -99,7 +99,7 @@ namespace SolteRex
             var dicMainChSensors = new Dictionary<UInt32, DeviceBlockLiviSensor>();
             for (int i = 0; i < 32 * 2; i++)
             {
-                Sensors[i].Buffer = bl.GetBuffer(15);
+                Sensors[i].Buffer = bl.GetBuffer(DeviceBlockLiviSensor.TOTAL_SIZE);
 
                 // Only the first main channel per serial is kept, so duplicate serials resolve to
                 // the earlier slot.

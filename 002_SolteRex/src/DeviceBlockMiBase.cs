@@ -205,12 +205,12 @@ namespace SolteRex
             for (int i = 0; i < IP_COUNT; i++)
             {
                 // Each IP point takes 16 bytes and each ISP point takes 64 bytes of the buffer.
-                Points[i].Buffer = bl.GetBuffer(16);
+                Points[i].Buffer = bl.GetBuffer(MirevelIpPoint.TOTAL_SIZE);
             }
 
             for (int i = 0; i < ISP_COUNT; i++)
             {
-                Isp[i].Buffer = bl.GetBuffer(64);
+                Isp[i].Buffer = bl.GetBuffer(MirevelIspPoint.TOTAL_SIZE);
             }
 
             return true;

@@ -140,7 +140,7 @@ namespace SolteRex
             Port = bl.GetByte16(Endianess.Little);
             for (int i = 0; i < ISP_COUNT; i++)
             {
-                Isp[i].Buffer = bl.GetBuffer(64);
+                Isp[i].Buffer = bl.GetBuffer(MirevelIspPoint.TOTAL_SIZE);
             }
             Delta = bl.GetByte8();
             CtlSuppres = bl.GetByte8();

@@ -231,7 +231,7 @@ namespace SolteRex
                 // Each output owns a fixed 24-byte slice. The slices follow one another with no
                 // separator, so output i starts at byte 16 + 24 * i, for example output 3 at byte
                 // 88.
-                Outputs[i].Buffer = bl.GetBuffer(24);
+                Outputs[i].Buffer = bl.GetBuffer(DeviceBlockOutput.TOTAL_SIZE);
             }
 
             return true;

@@ -640,7 +640,7 @@ namespace SolteRex
             {
                 // Each output takes the next 152 bytes in list order, so output i starts at offset
                 // 32 + i × 152.
-                Outputs[i].Buffer = bl.GetBuffer(152);
+                Outputs[i].Buffer = bl.GetBuffer(DeviceBlockOutput2.TOTAL_SIZE);
             }
 
             return true;

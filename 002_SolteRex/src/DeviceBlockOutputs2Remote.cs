@@ -78,7 +78,7 @@ namespace SolteRex
 			int outCountLimit = GetOutCountLimitByVersion();
 			for (int i = 0; i < outCountLimit; i++)
 			{
-                Outputs[i].Buffer = bl.GetBuffer(152);
+                Outputs[i].Buffer = bl.GetBuffer(DeviceBlockOutput2.TOTAL_SIZE);
 			}
 			return true;
 		}

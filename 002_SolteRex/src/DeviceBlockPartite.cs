@@ -446,15 +446,15 @@ namespace SolteRex
 
             for (int i = 0; i < 64; i++)
             {
-                Shls[i].Buffer = list.GetBuffer(1);
+                Shls[i].Buffer = list.GetBuffer(DeviceBlockPartiteShl.TOTAL_SIZE);
             }
             for (int i = 0; i < 32; i++)
             {
-                Keys[i].Buffer = list.GetBuffer(9);
+                Keys[i].Buffer = list.GetBuffer(DeviceBlockPartiteKey.TOTAL_SIZE);
             }
             for (int i = 0; i < 8; i++)
             {
-                Outputs[i].Buffer = list.GetBuffer(4);
+                Outputs[i].Buffer = list.GetBuffer(DeviceBlockPartiteOutput.TOTAL_SIZE);
             }
             for (int i = 0; i < 16; i++)
             {

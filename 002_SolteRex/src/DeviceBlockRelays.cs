@@ -162,7 +162,7 @@ namespace SolteRex
 
 			for(int i = 0; i < 32; i++)
 			{
-				Relays[i].Buffer = bl.GetBuffer(3);
+				Relays[i].Buffer = bl.GetBuffer(DeviceBlockRelay.TOTAL_SIZE);
 			}
 
 			return true;

@@ -327,9 +327,7 @@ namespace SolteRex
 
             for (int i = 0; i < NETWORK_COUNT; i++)
             {
-                // The 64 here must match the size of MirevelNetworkPoint.Buffer, since both slots
-                // are read back to back.
-                Nets[i].Buffer = lst.GetBuffer(64); // 9...136
+                Nets[i].Buffer = lst.GetBuffer(MirevelNetworkPoint.TOTAL_SIZE); // 9...136
             }
 
             // Offsets 137-139: balance notification type, timeout and request period.

@@ -243,7 +243,7 @@ namespace SolteRex
             ByteList list = new ByteList(buffer);
             // Each partition reads the next 2 bytes in order.
             for (int index = 0; index < 272; index++)
-                RazS[index].Buffer = list.GetBuffer(2);
+                RazS[index].Buffer = list.GetBuffer(DeviceBlockStrelecRazdel.TOTAL_SIZE);
         }
         #endregion
     }

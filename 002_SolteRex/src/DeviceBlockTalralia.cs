@@ -265,7 +265,7 @@ namespace SolteRex
             Reserved = list.GetBuffer(RESERVED_SIZE);
             // Each sensor takes the next 16 bytes, at offsets 32, 48 and so on up to 528.
             for (int index = 0; index < 32; index++)
-                Sensors[index].Buffer = list.GetBuffer(16);
+                Sensors[index].Buffer = list.GetBuffer(DeviceBlockTalraliaSensor.TOTAL_SIZE);
         }
 
         /// <summary>

@@ -113,13 +113,11 @@ namespace SolteRex
             ByteList bl = new ByteList(buffer);
             Version = bl.GetByte8();
             Reserved = bl.GetBuffer(RESERVED_SIZE);
-            // Field widths must match the Buffer sizes of the filter classes, or the later filters
-            // read shifted data.
             for (int i = 0; i < TelemLevel.Count; i++)
             {
-                TelemLevel[i].Buffer = bl.GetBuffer(11);
-                TelemTime[i].Buffer = bl.GetBuffer(7);
-                TelemDelta[i].Buffer = bl.GetBuffer(11);
+                TelemLevel[i].Buffer = bl.GetBuffer(MirevelTelemFilterLevel.TOTAL_SIZE);
+                TelemTime[i].Buffer = bl.GetBuffer(MirevelTelemFilterTime.TOTAL_SIZE);
+                TelemDelta[i].Buffer = bl.GetBuffer(MirevelTelemFilterDelta.TOTAL_SIZE);
             } // for
             return true;
         } // OnWrite

@@ -136,9 +136,7 @@ namespace SolteRex
 
             for (int i = 0; i < IP_COUNT; i++)
             {
-                // 16 must match the size of MirevelIpPoint.Buffer, or Reserved2 is read from the
-                // wrong offset.
-                Points[i].Buffer = bl.GetBuffer(16);
+                Points[i].Buffer = bl.GetBuffer(MirevelIpPoint.TOTAL_SIZE);
             } // for
 
             Reserved2 = bl.GetBuffer(RESERVED_SIZE2);

@@ -294,8 +294,7 @@ namespace SolteRex
             Reserved = bl.GetBuffer(RESERVED_SIZE);
             for (int i = 0; i < 8; i++)
             {
-                // 60 equals DeviceBlockUser.TOTAL_SIZE. The two must change together.
-                Users[i].Buffer = bl.GetBuffer(60);
+                Users[i].Buffer = bl.GetBuffer(DeviceBlockUser.TOTAL_SIZE);
             } // for
 
             return true;

@@ -164,8 +164,7 @@ namespace SolteRex
 
             for (int i = 0; i < 2; i++)
             {
-                // 32 must match the size of DeviceBlockEndPoint.Buffer.
-                Points[i].Buffer = bl.GetBuffer(32);
+                Points[i].Buffer = bl.GetBuffer(DeviceBlockEndPoint.TOTAL_SIZE);
             } // for
 
             return true;

@@ -145,7 +145,7 @@ namespace SolteRex
 
             for (int i = 0; i < POINT_COUNT; i++)
             {
-                Points[i].Buffer = bl.GetBuffer(16);
+                Points[i].Buffer = bl.GetBuffer(MirevelIpPoint.TOTAL_SIZE);
             } // for
 
             return true;

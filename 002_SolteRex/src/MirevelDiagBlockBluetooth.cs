@@ -88,7 +88,7 @@ namespace SolteRex {
             ByteList bl = new ByteList(buffer);
             Task = (DiagBtTask)bl.GetByte32(Endianess.Little);
             for (int i = 0; i < 3; i++) {
-                Bt[i].Buffer = bl.GetBuffer(7);
+                Bt[i].Buffer = bl.GetBuffer(MirevelDiagBluetooth.TOTAL_SIZE);
             }
             IsBtExist = bl.GetByte8();
             return true;

@@ -78,7 +78,7 @@ namespace SolteRex {
             ByteList bl = new ByteList(buffer);
             BaudrateCan = bl.GetByte32(Endianess.Little);
             for (int i = 0; i < 17; i++) {
-                Can[i].Buffer = bl.GetBuffer(5);
+                Can[i].Buffer = bl.GetBuffer(MirevelDiagCan.TOTAL_SIZE);
             }
             return true;
         }

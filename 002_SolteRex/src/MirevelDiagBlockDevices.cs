@@ -452,7 +452,7 @@ namespace SolteRex
                 // The Stemax_TR_Astra layout skips the RSSI substitution applied to the other
                 // layouts.
                 for (int i = 0; i < 66; i++)
-                    Devs[i].Buffer = bl.GetBuffer(16);
+                    Devs[i].Buffer = bl.GetBuffer(MirevelDiagTalraliaDevice.TOTAL_SIZE);
                 NoiseAntenna1 = bl.GetByte8();
                 NoiseAntenna2 = bl.GetByte8();
             }
@@ -475,7 +475,7 @@ namespace SolteRex
             {
                 for (int i = 0; i < 64; i++)
                 {
-                    Devs[i].Buffer = bl.GetBuffer(16);
+                    Devs[i].Buffer = bl.GetBuffer(MirevelDiagTalraliaDevice.TOTAL_SIZE);
                     //новые прошивки будут сами присылать отрицательный RSSI 
                     if (Devs[i].Time == 0 && Devs[i].Rssi != 0)
                         Devs[i].Rssi = -120;
@@ -487,7 +487,7 @@ namespace SolteRex
             {
                 for (int i = 0; i < 32; i++)
                 {
-                    Devs[i].Buffer = bl.GetBuffer(16);
+                    Devs[i].Buffer = bl.GetBuffer(MirevelDiagTalraliaDevice.TOTAL_SIZE);
                     //новые прошивки будут сами присылать отрицательный RSSI 
                     if (Devs[i].Time == 0 && Devs[i].Rssi != 0)
                         Devs[i].Rssi = -120;
@@ -1030,7 +1030,7 @@ namespace SolteRex
             Pause = bl.GetByte8();
             for (int i = 0; i < Count; i++)
             {
-                Shls[i].Buffer = bl.GetBuffer(15);
+                Shls[i].Buffer = bl.GetBuffer(MirevelDiagBlockShl.TOTAL_SIZE);
             }
 
             return true;

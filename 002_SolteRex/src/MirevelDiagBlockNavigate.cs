@@ -255,7 +255,7 @@ namespace SolteRex
             // length is fixed.
             for (int i = 0; i < 32; i++)
             {
-                SatView[i].Buffer = list.GetBuffer(5);
+                SatView[i].Buffer = list.GetBuffer(NmeaSat.TOTAL_SIZE);
             }
             // Read as unsigned and cast, so values above 32767 become negative heights.
             HeightOverTheSea = (short)list.GetByte16(Endianess.Little);
