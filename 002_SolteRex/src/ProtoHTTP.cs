@@ -238,8 +238,8 @@ namespace SolteRex
         /// <returns></returns>
         public void Receive(byte[] buffer)
         {
-            // One HttpPacket is reused for every packet in this call, so OnPacket hands the waiter
-            // the same object that the next loop pass overwrites.
+            // Each packet is parsed into an HttpPacket of its own, so the one OnPacket hands the
+            // waiter is not overwritten by the next loop pass.
             HttpPacket packet = new HttpPacket();
             if (buffer == null) return;
             // Если данные не помещаются в буфер, незавершенный пакет отбрасываем
@@ -255,6 +255,12 @@ namespace SolteRex
             int PacketSize = 0;
             while (packet.Parse(_bufIn, _countIn, ref PacketSize))
             {
+                // очищаем буфер
+                // This comes before the fields are read, so a packet whose fields throw below is
+                // not parsed again.
+                System.Array.Copy(_bufIn, PacketSize, _bufIn, 0, _countIn - PacketSize);
+                _countIn -= PacketSize;
+
                 // Запоминаем параметры устройства
                 HttpObject DeviceObj = packet.Get("DEVICE");
                 if (DeviceObj != null)
@@ -292,11 +298,7 @@ namespace SolteRex
                 }
 
                 OnPacket(packet);
-
-
-                // очищаем буфер
-                System.Array.Copy(_bufIn, PacketSize, _bufIn, 0, _countIn - PacketSize);
-                _countIn -= PacketSize;
+                packet = new HttpPacket();
             }
 
         }

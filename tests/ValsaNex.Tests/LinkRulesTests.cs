@@ -78,6 +78,26 @@ namespace ValsaNex.Tests
             Assert.Equal(ProtoError.LenWrong, proto.CheckPacket(packet.Take(packet.Length - 1).ToArray(), key, ref ignored));
         }
 
+        private static byte[] HttpPacket(string body)
+        {
+            return Encoding.ASCII.GetBytes("POST / HTTP/1.1\r\nContent-Length: " + body.Length + "\r\n\r\n" + body);
+        }
+
+        /// <summary>
+        /// ProtoHttp.Receive, as the USB channel hands it a panel's packets: one whose fields cannot
+        /// be read leaves the buffer, so the next packet is still taken.
+        /// </summary>
+        [Fact]
+        public void AnHttpPacketThatCannotBeReadDoesNotStopTheNext()
+        {
+            ProtoHttp proto = new ProtoHttp();
+            Assert.ThrowsAny<Exception>(() => proto.Receive(HttpPacket("name=\"SBIN\" res=\"0\"\r\n")));
+
+            proto.Receive(HttpPacket("name=\"DEVICE\" typ=\"7\" serial=\"1234\" ver=\"1.2\"\r\n"));
+            Assert.Equal(1234, proto.DeviceInfo.Serial);
+            Assert.Equal("1.2", proto.DeviceInfo.Version);
+        }
+
         [Fact]
         public void EncodeWithAKeyIsUndoneByDecodeWithTheSameKeyOnly()
         {

@@ -354,6 +354,11 @@ namespace SolteRex
       // Разбор полученного буфера.
       while (pack.Parse(_bufIn, _countIn, ref TextLength))
       {
+        // Удалить из буфера.
+        // This comes before the fields are read, so a packet whose fields throw below is not
+        // parsed again.
+        Array.Copy(_bufIn, TextLength, _bufIn, 0, _countIn - TextLength);
+        _countIn -= TextLength;
         // Информация об устройстве.
         HttpObject d = pack.Get("DEVICE");
         if (d != null)
@@ -387,9 +392,9 @@ namespace SolteRex
           DeviceAction = new HttpDeviceAction();
         // Получен очередной пакет.
         OnPacket(pack);
-        // Удалить из буфера.
-        Array.Copy(_bufIn, TextLength, _bufIn, 0, _countIn - TextLength);
-        _countIn -= TextLength;
+        // Each packet is parsed into an HttpPacket of its own, so the one handed to the waiter is
+        // not overwritten by the next pass.
+        pack = new HttpPacket();
       }; // while
     }
     
