@@ -155,14 +155,15 @@ namespace SolteRex
                     ProvidersColl.Add(ispPoint);
                 }
 
-                // Copies UssdSelfNumber from the built-in list by position. If the folder holds
-                // more than 9 providers, List[i] goes out of range.
+                // Copies UssdSelfNumber from the built-in list by position. Providers past the
+                // built-in list (added by the user) keep their own.
                 if (version < 2)
                 {
                     int i = 0;
                     foreach (CellProvider item in ProvidersColl)
                     {
-                        item.UssdSelfNumber = CellProviderTypes.List[i].UssdSelfNumber;
+                        if (i < CellProviderTypes.List.Count)
+                            item.UssdSelfNumber = CellProviderTypes.List[i].UssdSelfNumber;
                         CellProvider ispPoint = item;
                         ProviderConfigSave(ispPoint);
                         i++;

@@ -117,6 +117,43 @@ namespace ValsaNex.Tests
         }
 
         /// <summary>
+        /// The cell providers (ThisAppCellProviders, read when a panel's ISP block is): a folder
+        /// of an older version is brought up to date, also with a provider the user added.
+        /// </summary>
+        [Fact]
+        public void AnOlderProvidersFolderWithAnAddedProviderIsBroughtUpToDate()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ValsaNex.Tests." + Guid.NewGuid().ToString("N"));
+            string dirName = SLibX.DirName;
+            SLibX.DirName = dir;
+            try
+            {
+                // Version 1: the presets without their own-number request
+                foreach (CellProvider item in CellProviderTypes.List)
+                {
+                    ThisAppCellProviders.ProviderConfigSave(new CellProvider(item.Id, item.Name, item.IconFile, item.Ussd, item.Login, item.Pass, item.Apn, ""));
+                }
+                ThisAppCellProviders.ProviderConfigSave(new CellProvider(10, "Свой", "", "*100#", "own", "own", "own.apn", "*99#"));
+                Xmler.SaveSerialize(dir + @"\providers\version.txt", 1u);
+
+                // The folder is read again, as at the program's next start
+                typeof(ThisAppCellProviders).TypeInitializer.Invoke(null, null);
+                Assert.Equal(10, ThisAppCellProviders.ProvidersColl.Count);
+                Assert.Equal("*111*0887#", ThisAppCellProviders.ProvidersColl.Single(p => p.Name == "МТС").UssdSelfNumber);
+                Assert.Equal("*99#", ThisAppCellProviders.ProvidersColl.Single(p => p.Name == "Свой").UssdSelfNumber);
+                Assert.Equal(CellProviderTypes.CellProvidersVersion, (uint)Xmler.LoadSerialize(dir + @"\providers\version.txt", typeof(uint)));
+            }
+            finally
+            {
+                SLibX.DirName = dirName;
+                if (Directory.Exists(dir))
+                {
+                    Directory.Delete(dir, true);
+                }
+            }
+        }
+
+        /// <summary>
         /// MirevelDeviceManager keeps window fields of WPF types and LoadAll completes each model
         /// with WPF calls (MirevelDeviceConfig.CheckBlocksAfterDeserialize), so this runs on
         /// Windows only.
