@@ -243,6 +243,27 @@ namespace ValsaNex.Tests
         }
 
         /// <summary>
+        /// The integration sensor list (AstraControl.Load) wraps each stored sensor and leaves it
+        /// as the configuration holds it.
+        /// </summary>
+        [Fact]
+        public void AListedIntegrationSensorKeepsItsStoredSettings()
+        {
+            // The types with integration sensors have output blocks (WPF): a type without them,
+            // given the integration block
+            var model = new MirevelDeviceModel(MirevelDeviceTyp.Mirag_TR_433L, 801);
+            DeviceBlockDvn dvn = model.Config.BlockDvn;
+            dvn.Astra = new DeviceBlockAstra();
+            dvn.Astra.Sensors[1].AdrLog = 9;
+            dvn.Astra.Sensors[1].Rpu = 1;
+            dvn.IsDirty = false;
+
+            var sensor = new AstraShlViewModel(0, AstraControl.ASTRA_SENSORS_MIN_DIGIT, model);
+            Assert.Equal(9, sensor.AdrLog);
+            Assert.False(dvn.IsDirty);
+        }
+
+        /// <summary>
         /// The text that About (WindowHistory.History) shows.
         /// </summary>
         [Fact]

@@ -152,12 +152,7 @@ namespace ValsaNex
 		{
 			this._numOffset = numOffset;
 			this._model = model;
-			// _model and _num must be set before the setters below, which index by _num.
 			this._num = num;
-			// Also runs from Load for existing sensors, so a stored AdrLog other than num, or an
-			// Rpu other than 1, is overwritten and the block marked dirty.
-			this.AdrLog = num;
-			this.Rpu = 1;
 		}
 		#endregion
 	}

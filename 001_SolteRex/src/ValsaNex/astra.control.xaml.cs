@@ -175,9 +175,11 @@ namespace ValsaNex
 						return;
 					}
 
-					// The constructor writes AdrLog and Rpu = 1 into the configuration, which is
-					// what makes Load list this sensor again.
+					// AdrLog and Rpu = 1 are written into the configuration, which is what makes
+					// Load list this sensor again.
 					AstraShlViewModel astraShlVm = new AstraShlViewModel(MirevelDeviceModelConst.GetShlsCount(this.Model.Typ), numDigit, this.Model);
+					astraShlVm.AdrLog = numDigit;
+					astraShlVm.Rpu = 1;
 					astraShlVm.AstraShlText = "Зона " + numDigit.ToString();
 					this._astraShlViewModelColl.Add(astraShlVm);
 				}
