@@ -1200,8 +1200,8 @@ namespace SolteRex
                 NotifyActivityLossTable.Add(0, Application.Current.FindResource("no").ToString());
                 NotifyActivityLossTable.Add(1, Application.Current.FindResource("yes").ToString());
                 NotifyActivityLossTable.Add(2, Application.Current.FindResource("armed").ToString());
-                PART_comboBoxNotifyActivityLoss.ItemsSource = NotifyActivityLossTable.Items;
             }
+            PART_comboBoxNotifyActivityLoss.ItemsSource = NotifyActivityLossTable.Items;
 
             if (model != null && model.Config.BlockDvn != null)
             {
