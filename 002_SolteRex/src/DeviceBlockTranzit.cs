@@ -90,8 +90,8 @@ namespace SolteRex
             Reserved = new byte[RESERVED_SIZE];
             Reserved2 = new byte[RESERVED_SIZE2];
             Flag = 0;
-            // The factory connect period is 60.
-            ConnPeriod = 60;
+            // The factory connect period is the least the period may be, 360.
+            ConnPeriod = 360;
             for (int i = 0; i < IP_COUNT; i++)
             {
                 Points[i].Factory();
