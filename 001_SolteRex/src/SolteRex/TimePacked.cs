@@ -150,9 +150,7 @@ namespace SolteRex
         // Date&Time extration
         public static TimePacked Extract(byte[] buffer, int offset)
         {
-            // Requires a byte beyond the 4 read, so a timestamp ending exactly at the buffer end
-            // returns null.
-            if (offset + 4 < buffer.Length) {
+            if (offset + 4 <= buffer.Length) {
                 uint d = Mem.GetByte32(buffer, offset, Endianess.Little);
                 TimePacked tp = new TimePacked(d);
                 return tp;
@@ -165,7 +163,7 @@ namespace SolteRex
         public static TimePacked ExtractWithMs(byte[] buffer, int offset)
         {
             TimePacked tp = TimePacked.Extract(buffer, offset);
-            if (tp != null && offset + 4 + 2 < buffer.Length) {
+            if (tp != null && offset + 4 + 2 <= buffer.Length) {
                 // The millisecond suffix is big-endian, unlike the little-endian date word.
                 uint ms = Mem.GetByte16(buffer, offset + 4, Endianess.Big);
                 tp.MSec = (int)ms;
